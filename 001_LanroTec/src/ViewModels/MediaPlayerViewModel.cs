@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using LanroTec.Misc;
 using LanroTec.Models;
-using LanroTec.Resources;
 using LanroTec.Services;
 using MediaManager;
 using MediaManager.Library;
@@ -12,6 +11,7 @@ using MediaManager.Media;
 using MediaManager.Playback;
 using MediaManager.Player;
 using Xamarin.Forms;
+using PositionChangedEventArgs = MediaManager.Playback.PositionChangedEventArgs;
 
 namespace LanroTec.ViewModels
 {
@@ -153,7 +153,7 @@ namespace LanroTec.ViewModels
         /// </summary>
         private void EvaluateSpeakerOn()
         {
-            if (audioSettings.CurrentSpeaker == AudioSetting.Speaker)
+            if (audioSettings.CurrentSpeaker == SpeakerSettings.Speaker)
             {
                 SpeakerOn = false;
             } else

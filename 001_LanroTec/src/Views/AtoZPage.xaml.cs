@@ -1,4 +1,3 @@
-using LanroTec.Data;
 using LanroTec.ViewItems;
 using LanroTec.ViewModels;
 using LanroTec.Misc;

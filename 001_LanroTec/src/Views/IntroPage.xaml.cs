@@ -83,6 +83,7 @@ namespace LanroTec.Views
         {
             var mainPage = new MainPage(SidemenuId.AtoZ);
             Application.Current.MainPage = mainPage;
+            MessagingCenter.Send(this, MessagingKeys.SidemenuWillNavigate.ToString(), SidemenuId.AtoZ);
             // Opens the side menu so the A–Z list is visible immediately.
             mainPage.IsPresented = true;
             await Task.CompletedTask;

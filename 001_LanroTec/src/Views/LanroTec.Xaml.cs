@@ -5,8 +5,16 @@ namespace LanroTec.Views
 {
     public partial class ObjectDetailPage : ContentPage
     {
-        private sealed partial class aa
+        /// <summary>
+        /// The carousel of the header; the slides' tap command is read through it.
+        /// </summary>
+        private CarouselView carouselView;
+
+        private sealed partial class HeaderTemplateLoader
         {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
             /// <summary>
             /// This builds a new view tree on each call, so no element is shared between instances
             /// of the template.
@@ -90,6 +98,7 @@ namespace LanroTec.Views
                 // Image carousel
                 var carouselView = new CarouselView { StyleId = "carouselView" };
                 var indicatorView = new IndicatorView { StyleId = "indicatorView" };
+                root.carouselView = carouselView;
 
                 // The zero padding and zero radius let the carousel fill the frame edge to edge.
                 var frame = new Frame
@@ -114,7 +123,7 @@ namespace LanroTec.Views
                 // The item template loader gets this level's elements placed ahead of the
                 // inherited parentValues, so resource lookups inside each carousel item search the
                 // closest containers first and then the same outer chain.
-                var itemTemplateLoader = new ab
+                var itemTemplateLoader = new CarouselItemTemplateLoader
                 {
                     parentValues = new object[] { itemTemplate, carouselView, frame, contentGrid }.Concat(parentValues).ToArray(),
                     root = root
@@ -201,6 +210,95 @@ namespace LanroTec.Views
                         return value;
                 }
                 return Application.Current.Resources[key];
+            }
+        }
+
+        /// <summary>
+        /// A slide of the header's carousel.
+        /// </summary>
+        private sealed class CarouselItemTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateCarouselItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// A linked person, location or painting.
+        /// </summary>
+        private sealed class ObjectTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateObjectCell();
+        }
+
+        private sealed class TextTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateParagraphTemplate().CreateContent();
+        }
+
+        private sealed class PictureTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateImageItemTemplate().CreateContent();
+        }
+
+        private sealed class AudioTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateAudioVideoTemplate().CreateContent();
+        }
+
+        private sealed class VideoTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateAudioVideoTemplate().CreateContent();
+        }
+
+        private sealed class InfoBoxTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateSectionTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// A logo: its picture, which opens its link when tapped.
+        /// </summary>
+        private sealed class LogoTemplateLoader
+        {
+            internal ObjectDetailPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                var image = new Image
+                {
+                    Margin = new Thickness(14, 20, 14, 20),
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 100
+                };
+                image.SetBinding(Image.SourceProperty, new Binding("ImgSource"));
+
+                var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenLinkCommand", source: root.collectionView));
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                image.GestureRecognizers.Add(tap);
+
+                return new ViewCell { View = image };
             }
         }
     }

@@ -46,12 +46,12 @@ namespace LanroTec.Views
             // The start section is cached here, so selecting it again reuses this stack.
             MenuPages.Add(sidemenuId, navPage);
 
-            MessagingCenter.Subscribe<Views.IntroPage, SidemenuId>(this, MessagingKeys.SidemenuNavigationRequest.ToString(), async (sender, SidemenuId) =>
+            MessagingCenter.Subscribe<ViewModels.ObjectDetailViewModel, SidemenuId>(this, MessagingKeys.SidemenuNavigationRequest.ToString(), async (sender, SidemenuId) =>
             {
                 await NavigateFromMenu(SidemenuId);
             });
             // Every error message from ObjectDetailPage shows the same fixed alert.
-            MessagingCenter.Subscribe<Views.ObjectDetailPage>(this, MessagingKeys.Error.ToString(), async vm =>
+            MessagingCenter.Subscribe<ViewModels.ObjectDetailViewModel>(this, MessagingKeys.Error.ToString(), async vm =>
             {
                 // show alert
                 await DisplayAlert("Ups", "Da ist etwas schief gelaufen", "OK");

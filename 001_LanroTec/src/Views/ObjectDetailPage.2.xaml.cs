@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTec.Views
 {
-    [DesignTimeVisible(false)]
     public partial class ObjectDetailPage : ContentPage
     {
 		private AbsoluteLayout mainLayout;

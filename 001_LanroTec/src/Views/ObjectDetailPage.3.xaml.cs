@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTec.Views
 {
-    [DesignTimeVisible(false)]
     public partial class ObjectDetailPage : ContentPage
     {
         void __InitComponentRuntime()

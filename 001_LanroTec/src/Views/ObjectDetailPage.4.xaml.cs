@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTec.Views;
 
-[DesignTimeVisible(false)]
 public partial class ObjectDetailPage : ContentPage
 {
     private DataTemplate CreateParagraphTemplate()

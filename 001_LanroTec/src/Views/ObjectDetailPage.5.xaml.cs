@@ -6,16 +6,8 @@ using System.ComponentModel;
 namespace LanroTec.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [DesignTimeVisible(false)]
     public partial class ObjectDetailPage : ContentPage
     {
-        
-        public ObjectDetailPage()
-        {
-            InitializeComponent();
-            NavigationPage.SetHasNavigationBar(this, false);
-        }
-
         private DataTemplate CreateImageItemTemplate()
         {
             return new DataTemplate(() =>

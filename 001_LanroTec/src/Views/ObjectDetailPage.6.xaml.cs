@@ -7,8 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTec.Views
 {
-    [DesignTimeVisible(false)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ObjectDetailPage : ContentPage
     {
         private DataTemplate CreateAudioVideoTemplate()
@@ -75,20 +73,6 @@ namespace LanroTec.Views
                     View = grid
                 };
             });
-        }
-
-        /// <summary>
-        /// Page resources are searched before application resources, so a page-level key overrides
-        /// an application-level one.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            object value;
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
         }
     }
 }

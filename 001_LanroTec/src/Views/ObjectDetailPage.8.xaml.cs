@@ -1,20 +1,13 @@
 using System.ComponentModel;
 using FFImageLoading.Svg.Forms;
-using LanroTec.Model;
 using LanroTec.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace LanroTec.Views
 {
-    [DesignTimeVisible(false)]
     public partial class ObjectDetailPage : ContentPage
     {
-        public ObjectDetailPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateSectionTemplate()
         {
             // The factory runs once per created row, so each row gets its own grid and gesture
@@ -76,19 +69,6 @@ namespace LanroTec.Views
 
                 return new ViewCell { View = grid };
             });
-        }
-
-        /// <summary>
-        /// Page resources take precedence over application resources with the same key; a key found
-        /// in neither falls to the application dictionary's indexer.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 namespace LanroTec.Views
 {
-    [global::System.ComponentModel.DesignTimeVisibleAttribute(false)]
     [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/ObjectDetailPage.xaml")]
     public partial class ObjectDetailPage : global::Xamarin.Forms.ContentPage
     {

@@ -1,6 +1,9 @@
+using LanroTec.Misc;
 using LanroTec.ViewModels;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,6 +18,8 @@ namespace LanroTec.Views
 
         public ObjectDetailPage(ObjectDetailViewModel vm)
         {
+            // Sent once per page construction, before InitializeComponent.
+            Analytics.TrackEvent("DetailPage_Loaded", new Dictionary<string, string> { { "DetailPage_Item", vm.Title } });
             InitializeComponent();
 
             BindingContext = this.vm = vm;
@@ -26,6 +31,7 @@ namespace LanroTec.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            MessagingCenter.Send(this, MessagingKeys.SidemenuDeselectAll.ToString());
 
             if (!isInitialized)
             {

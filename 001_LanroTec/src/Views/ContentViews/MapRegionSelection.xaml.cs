@@ -1,6 +1,5 @@
 using System;
 using LanroTec.ViewModels;
-using LanroTec.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Maps;

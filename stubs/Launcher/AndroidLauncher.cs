@@ -1,0 +1,34 @@
+// Stand-in for what Android does when the user opens the app: it creates the MainLauncher
+// activity of the Android head and runs its lifecycle (OnCreate, OnStart, OnResume), and later
+// pauses and resumes it when the user leaves and comes back.
+using System;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Xamarin.Forms.Platform.Android;
+
+namespace AndroidLauncher
+{
+    public static class Launcher
+    {
+        public static FormsAppCompatActivity Launch()
+        {
+            var activityType = typeof(LanroTec.Droid.MainActivity).Assembly.GetTypes()
+                .Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            var activity = (FormsAppCompatActivity)Activator.CreateInstance(activityType);
+            Call(activity, "OnCreate", new object[] { null });
+            Call(activity, "OnStart");
+            Call(activity, "OnResume");
+            return activity;
+        }
+
+        /// <summary>The user leaves the app.</summary>
+        public static void Pause(Activity activity) => Call(activity, "OnPause");
+
+        /// <summary>The user comes back to the app.</summary>
+        public static void Resume(Activity activity) => Call(activity, "OnResume");
+
+        static void Call(Activity activity, string method, object[] args = null) =>
+            activity.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(activity, args);
+    }
+}

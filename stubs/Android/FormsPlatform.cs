@@ -329,6 +329,8 @@ namespace Xamarin.Forms.Platform.Android
             if (page == null)
                 return;
             Hook(page);
+            // A page's alerts wait until the platform has taken the page on.
+            page.IsPlatformEnabled = true;
             page.SendAppearing();
             if (page is MasterDetailPage masterDetailPage)
             {

@@ -11,12 +11,21 @@ namespace AndroidLauncher
 {
     public static class Launcher
     {
-        public static FormsAppCompatActivity Launch()
+        public static FormsAppCompatActivity Launch() => Show(Create());
+
+        /// <summary>Creates the MainLauncher activity: OnCreate.</summary>
+        public static FormsAppCompatActivity Create()
         {
             var activityType = typeof(LanroTec.Droid.MainActivity).Assembly.GetTypes()
                 .Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             var activity = (FormsAppCompatActivity)Activator.CreateInstance(activityType);
             Call(activity, "OnCreate", new object[] { null });
+            return activity;
+        }
+
+        /// <summary>Brings the activity to the screen: OnStart, OnResume.</summary>
+        public static FormsAppCompatActivity Show(FormsAppCompatActivity activity)
+        {
             Call(activity, "OnStart");
             Call(activity, "OnResume");
             return activity;

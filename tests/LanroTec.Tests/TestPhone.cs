@@ -51,7 +51,7 @@ namespace LanroTec.Tests
             return activity;
         }
 
-        static void NewDataFolder()
+        public static void NewDataFolder()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(runFolder, "phone" + ++phones));
             // The services are the app's singletons: they are made anew on the new data folder.

@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using LanroTec.ViewItems;
+using LanroTec.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LanroTec.Tests
+{
+    public class NavigationTests
+    {
+        static ListView Menu(MainPage main, string name) => Ui.Find<ListView>(main.Master, l => l.StyleId == name);
+
+        static void TapMenu(MainPage main, string title)
+        {
+            foreach (var name in new[] { "PrimaryListView", "SecondaryListView" })
+            {
+                var rows = Ui.Rows(Menu(main, name));
+                int index = rows.FindIndex(c => Ui.Texts(c).Contains(title));
+                if (index >= 0)
+                {
+                    Menu(main, name).NotifyRowTapped(index, rows[index]);
+                    return;
+                }
+            }
+            throw new ArgumentException(title);
+        }
+
+        [Fact]
+        public void StartButtonOpensTheAtoZWithTheMenuShown()
+        {
+            var main = Ui.OpenMainPage();
+
+            Assert.IsType<AtoZPage>(Ui.Shown(main));
+            Assert.True(main.IsPresented);
+            var menuItems = Menu(main, "PrimaryListView").ItemsSource.Cast<PrimarySidemenuItem>();
+            Assert.True(menuItems.Single(i => i.Id == SidemenuId.AtoZ).Selected);
+            Assert.False(menuItems.Single(i => i.Id == SidemenuId.Karte).Selected);
+        }
+
+        [Theory]
+        [InlineData("KARTEN", typeof(MapPage), null)]
+        [InlineData("TOUREN", typeof(TourPage), null)]
+        [InlineData("Info", typeof(Webview), "Info")]
+        [InlineData("Datenmanagement", typeof(SettingsPage), "Datenmanagement")]
+        [InlineData("Feedback", typeof(Webview), "Feedback")]
+        [InlineData("Impressum", typeof(Webview), "Impressum")]
+        [InlineData("Datenschutz", typeof(Webview), "Datenschutz")]
+        public void MenuItemOpensItsSection(string item, Type page, string title)
+        {
+            var main = Ui.OpenMainPage();
+
+            TapMenu(main, item);
+
+            TestPhone.WaitUntil(() => page.IsInstanceOfType(Ui.Shown(main)) && !main.IsPresented);
+            if (title != null)
+                Assert.Equal(title, Ui.Shown(main).Title);
+        }
+
+        [Fact]
+        public void ChosenAgainASectionIsReusedAndTheMapRebuilt()
+        {
+            var main = Ui.OpenMainPage();
+            var atoZ = Ui.Shown(main);
+            TapMenu(main, "KARTEN");
+            var map = Ui.WaitForShown<MapPage>(main);
+
+            TapMenu(main, "A-Z");
+            TestPhone.WaitUntil(() => Ui.Shown(main) == atoZ);
+            TapMenu(main, "KARTEN");
+
+            TestPhone.WaitUntil(() => Ui.Shown(main) is MapPage && Ui.Shown(main) != map);
+            var menuItems = Menu(main, "PrimaryListView").ItemsSource.Cast<PrimarySidemenuItem>();
+            Assert.Equal(new[] { SidemenuId.Karte }, menuItems.Where(i => i.Selected).Select(i => i.Id));
+        }
+    }
+}

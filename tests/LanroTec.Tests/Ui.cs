@@ -13,10 +13,12 @@ namespace LanroTec.Tests
     /// </summary>
     public static class Ui
     {
+        public static Xamarin.Forms.Platform.Android.FormsAppCompatActivity CurrentActivity { get; private set; }
+
         /// <summary>Opens the app on a new phone and taps "FOLGE DEN SPUREN".</summary>
         public static MainPage OpenMainPage()
         {
-            TestPhone.Start();
+            CurrentActivity = TestPhone.Start();
             Tap(Find<Button>(Application.Current.MainPage, b => b.Text == "FOLGE DEN SPUREN"));
             return (MainPage)Application.Current.MainPage;
         }
@@ -36,8 +38,11 @@ namespace LanroTec.Tests
             TestPhone.Descendants(root).OfType<Label>().Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t));
 
         /// <summary>The rows of a list, each made from its template as the platform makes it.</summary>
-        public static List<Cell> Rows(ListView listView) =>
-            ((ITemplatedItemsView<Cell>)listView).TemplatedItems.Cast<Cell>().ToList();
+        public static List<Cell> Rows(ListView listView)
+        {
+            var items = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
+            return Enumerable.Range(0, items.Count).Select(i => items[i]).ToList();
+        }
 
         public static void TapRow(ListView listView, int index) => listView.NotifyRowTapped(index, Rows(listView)[index]);
 

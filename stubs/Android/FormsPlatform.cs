@@ -193,6 +193,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected Context Context { get; }
         public TView Element { get; private set; }
+        public TNativeView Control { get; private set; }
         VisualElement IVisualElementRenderer.Element => Element;
 
         public void SetElement(VisualElement element)
@@ -208,6 +209,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e) { }
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
+        protected void SetNativeControl(TNativeView control) => Control = control;
     }
 
     public interface IImageSourceHandler : IRegisterable
@@ -449,9 +451,11 @@ namespace Xamarin
 
 namespace Android.Gms.Maps
 {
+    /// <summary>The view of a map; Map is the map the device shows in it.</summary>
     public class MapView : global::Android.Views.View
     {
         public MapView(Context context) : base(context) { }
+        public GoogleMap Map { get; } = new GoogleMap();
     }
 }
 
@@ -467,9 +471,10 @@ namespace Xamarin.Forms.Maps.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Map> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement != null && NativeMap == null)
+            if (e.NewElement != null && Control == null)
             {
-                NativeMap = new GoogleMap();
+                SetNativeControl(new MapView(Context));
+                NativeMap = Control.Map;
                 OnMapReady(NativeMap);
             }
         }

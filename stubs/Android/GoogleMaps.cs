@@ -218,12 +218,12 @@ namespace Android.Gms.Maps.Utils.Clustering
 namespace Android.Gms.Maps.Utils.Clustering.View
 {
     /// <summary>
-    /// Draws a group of fewer than four items as one marker per item and a larger group as one
-    /// cluster marker, with the hooks before and after each.
+    /// Draws a single item as its own marker and a group of two or more as one cluster marker,
+    /// with the hooks before and after each.
     /// </summary>
     public class DefaultClusterRenderer : Java.Lang.Object
     {
-        const int MinClusterSize = 4;
+        const int MinClusterSize = 2;
         readonly GoogleMap map;
         readonly Dictionary<Marker, ICluster> clusterMarkers = new Dictionary<Marker, ICluster>();
 

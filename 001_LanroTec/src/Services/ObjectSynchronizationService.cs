@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using LanroTec.Models;
 using Microsoft.AppCenter.Crashes;
@@ -27,8 +26,8 @@ namespace LanroTec.Services
 
         /// <summary>
         /// Loads the objects, the tours with their stations, the web views and the audio items and
-        /// stores them with the server's data version. Without a connection the database stays as
-        /// it is.
+        /// stores them with the server's data version. When the server cannot be reached the
+        /// database stays as it is.
         /// </summary>
         public async Task FullSynchronization()
         {
@@ -41,7 +40,7 @@ namespace LanroTec.Services
                 var audios = await restClient.GetAudiosAsync();
                 await database.StoreSynchronizationAsync(dataVersion, objects, tours, webviews, audios);
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 Crashes.TrackError(ex);
             }
@@ -58,7 +57,7 @@ namespace LanroTec.Services
             {
                 dataVersion = await restClient.GetDataVersionAsync();
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 Crashes.TrackError(ex);
                 return;
@@ -86,7 +85,7 @@ namespace LanroTec.Services
             {
                 loaded = await restClient.GetObjectAsync(id);
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 Crashes.TrackError(ex);
                 return null;

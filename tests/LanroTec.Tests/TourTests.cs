@@ -1,0 +1,98 @@
+using System.Linq;
+using LanroTec.ViewModels;
+using LanroTec.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LanroTec.Tests
+{
+    public class TourTests
+    {
+        static TourPage OpenTours(out MainPage main, out ListView list)
+        {
+            main = Ui.OpenMainPage();
+            var menu = Ui.Find<ListView>(main.Master, l => l.StyleId == "PrimaryListView");
+            Ui.TapRow(menu, 2);
+            var page = Ui.WaitForShown<TourPage>(main);
+            var tours = list = Ui.Find<ListView>(page);
+            TestPhone.WaitUntil(() => Ui.Rows(tours).Count == 2);
+            return page;
+        }
+
+        static string[] Titles(ListView list) => Ui.Rows(list).Select(c => Ui.Texts(c).First()).ToArray();
+
+        static TourDetailPage OpenTour(string title, out MainPage main, out ListView list)
+        {
+            OpenTours(out main, out var tours);
+            Ui.TapRow(tours, c => Ui.Texts(c).First() == title);
+            var page = Ui.WaitForShown<TourDetailPage>(main);
+            var stations = list = Ui.Find<ListView>(page);
+            TestPhone.WaitUntil(() => Ui.Rows(stations).Count > 0);
+            return page;
+        }
+
+        [Fact]
+        public void ToursListTheirStationsAndOpenObjectsAndTheMap()
+        {
+            var page = OpenTours(out var main, out var list);
+
+            Assert.Equal(new[] { "Romantisches Frankfurt", "2", "Stationen", "2 Stunden" }, Ui.Texts(Ui.Rows(list)[0]));
+            Assert.Equal(new[] { "Dichter im Rheingau", "4", "Stationen", "1 Tag" }, Ui.Texts(Ui.Rows(list)[1]));
+            Ui.Find<SearchBar>(page).Text = "rhein";
+            Assert.Equal(new[] { "Dichter im Rheingau" }, Titles(list));
+
+            Ui.TapRow(list, 0);
+            var tour = Ui.WaitForShown<TourDetailPage>(main);
+            Assert.Equal("Dichter im Rheingau", Ui.Find<Label>(NavigationPage.GetTitleView(tour)).Text);
+            var stations = Ui.Find<ListView>(tour);
+            TestPhone.WaitUntil(() => Ui.Rows(stations).Count == 4);
+            Assert.Equal(new[] { "Brentanohaus", "Kloster Eberbach", "Niederwalddenkmal", "Clemens Brentano" }, Titles(stations));
+
+            Ui.TapRow(stations, 1);
+            TestPhone.WaitUntil(() => Ui.Shown(main) is ObjectDetailPage detail && detail.Title == "Kloster Eberbach");
+            main.Detail.Navigation.PopAsync();
+
+            Ui.Tap(Ui.Find<ImageButton>(NavigationPage.GetTitleView(tour)));
+            var map = Ui.WaitForShown<MapPage>(main);
+            var vm = (MapViewModel)map.BindingContext;
+            TestPhone.WaitUntil(() => vm.PinsSource.Count == 3 && vm.MapSpan != null);
+            Assert.Equal((50.0428 + 49.9808) / 2, vm.MapSpan.Center.Latitude, 6);
+            Assert.Equal((8.0466 + 7.9226) / 2, vm.MapSpan.Center.Longitude, 6);
+        }
+
+        [Fact]
+        public void TourTypesAndSearchTextFilterTheTours()
+        {
+            var page = OpenTours(out _, out var list);
+            var vm = (TourViewModel)page.BindingContext;
+
+            vm.ToggleSpaziergangTourCommand.Execute(null);
+            Assert.Equal(new[] { "Dichter im Rheingau" }, Titles(list));
+            vm.ToggleThemenTourCommand.Execute(null);
+            Assert.Empty(Titles(list));
+            vm.ToggleSpaziergangTourCommand.Execute(null);
+            Assert.Equal(new[] { "Romantisches Frankfurt" }, Titles(list));
+            Ui.Find<SearchBar>(page).Text = "FRANK";
+            Assert.Equal(new[] { "Romantisches Frankfurt" }, Titles(list));
+            Ui.Find<SearchBar>(page).Text = "rhein";
+            Assert.Empty(Titles(list));
+        }
+
+        [Fact]
+        public void StationsSkipPaintingsAndFilterByTypeAndText()
+        {
+            var page = OpenTour("Romantisches Frankfurt", out _, out var list);
+            var vm = (TourDetailViewModel)page.BindingContext;
+            Assert.Equal(new[] { "Goethe-Haus", "Karoline von Günderrode" }, Titles(list));
+
+            vm.ShowPersonObjectsCommand.Execute(null);
+            Assert.Equal(new[] { "Goethe-Haus" }, Titles(list));
+            vm.ShowPersonObjectsCommand.Execute(null);
+            vm.ShowLocationObjectsCommand.Execute(null);
+            Assert.Equal(new[] { "Karoline von Günderrode" }, Titles(list));
+            vm.ShowLocationObjectsCommand.Execute(null);
+            Ui.Find<SearchBar>(page).Text = "frankfurt am";
+            Assert.Equal(new[] { "Goethe-Haus" }, Titles(list));
+        }
+    }
+}

@@ -5,6 +5,7 @@ using LanroTec.Services;
 using LanroTec.Views;
 using LanroTec.Views.ContentViews;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace LanroTec.Tests
@@ -44,21 +45,60 @@ namespace LanroTec.Tests
             TestPhone.WaitUntil(() => database.GetAppStarts() == 2);
         }
 
-        [Fact]
-        public void SixthStartAsksForARatingAndYesOpensTheStore()
+        static Android.Content.Context Device => Android.App.Application.Context;
+
+        /// <summary>Starts the app six times on a new phone, answering the prompt of the sixth start.</summary>
+        static FormsAppCompatActivity StartSixTimes(bool answer)
         {
             TestPhone.Start();
             for (int i = 0; i < 4; i++)
                 Assert.Empty(TestPhone.Start(newPhone: false).Alerts);
-            int started = Android.App.Application.Context.StartedActivities.Count;
-
-            var activity = Launcher.Launch();
-            activity.AlertAnswer = alert => true;
+            var activity = Launcher.Create();
+            activity.AlertAnswer = alert => answer;
+            Launcher.Show(activity);
             TestPhone.WaitUntil(() => activity.Alerts.Count == 1);
-
             Assert.Equal("Wie gefällt Ihnen die App PelteMex?", activity.Alerts[0].Title);
-            TestPhone.WaitUntil(() => Android.App.Application.Context.StartedActivities.Count == started + 1);
-            Assert.Equal("market://details?id=de.lanrotec.app", Android.App.Application.Context.StartedActivities.Last().Data.ToString());
+            return activity;
+        }
+
+        [Fact]
+        public void SixthStartAsksForARatingAndYesOpensTheStore()
+        {
+            int started = Device.StartedActivities.Count;
+
+            StartSixTimes(answer: true);
+
+            TestPhone.WaitUntil(() => Device.StartedActivities.Count == started + 1);
+            Assert.Equal("market://details?id=de.lanrotec.app", Device.StartedActivities.Last().Data.ToString());
+        }
+
+        [Fact]
+        public void RatingPromptAnsweredNoOpensNothingAndComesOnlyOnce()
+        {
+            int started = Device.StartedActivities.Count;
+
+            StartSixTimes(answer: false);
+            Assert.Empty(TestPhone.Start(newPhone: false).Alerts);
+
+            Assert.Equal(started, Device.StartedActivities.Count);
+        }
+
+        [Fact]
+        public void WithoutAStoreAppTheBrowserOpensTheStorePage()
+        {
+            int started = Device.StartedActivities.Count;
+            Device.PackageManager.InstallPackage("com.android.vending");
+            try
+            {
+                StartSixTimes(answer: true);
+            }
+            finally
+            {
+                Device.PackageManager.InstallPackage("com.android.vending", "market");
+            }
+
+            TestPhone.WaitUntil(() => Device.StartedActivities.Count == started + 1);
+            Assert.Equal("https://play.google.com/store/apps/details?id=de.lanrotec.app", Device.StartedActivities.Last().Data.ToString());
         }
     }
 }

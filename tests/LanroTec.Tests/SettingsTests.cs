@@ -1,0 +1,67 @@
+using System.IO;
+using System.Linq;
+using LanroTec.ViewModels;
+using LanroTec.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LanroTec.Tests
+{
+    public class SettingsTests
+    {
+        /// <summary>
+        /// Makes the server's pictures, audio and video of this test run a few MB large, so the
+        /// captions count whole MB. Trailing bytes leave each file readable.
+        /// </summary>
+        public static void EnlargeMedia()
+        {
+            foreach (var (file, megabytes) in new[] { ("media/images/treppenhaus.jpg", 1), ("media/audio/goethehaus.wav", 2), ("media/video/rundgang.mp4", 2) })
+            {
+                var path = Path.Combine(TestPhone.ServerData, file);
+                if (new FileInfo(path).Length < megabytes * 1024 * 1024)
+                    File.AppendAllText(path, new string('x', megabytes * 1024 * 1024 + 4096));
+            }
+        }
+
+        static void TapAndWait(SettingsPage page, string button)
+        {
+            var vm = (SettingsViewModel)page.BindingContext;
+            Ui.Tap(Ui.Find<Button>(page, b => b.StyleId == button));
+            TestPhone.WaitUntil(() => vm.LoadingDialogVisible);
+            TestPhone.WaitUntil(() => !vm.LoadingDialogVisible && !vm.IsCommandRunning);
+        }
+
+        static string Caption(SettingsPage page, string button) => Ui.Find<Button>(page, b => b.StyleId == button).Text;
+
+        [Fact]
+        public void LoadsAndDeletesObjectsAudioAndVideoWithPercentCaptions()
+        {
+            EnlargeMedia();
+            var main = Ui.OpenMainPage();
+            Ui.TapRow(Ui.Find<ListView>(main.Master, l => l.StyleId == "SecondaryListView"), c => Ui.Texts(c).Contains("Datenmanagement"));
+            var page = Ui.WaitForShown<SettingsPage>(main);
+            TestPhone.WaitUntil(() => Caption(page, "LoadAudioButton") == "Laden (0.0% von 2MB)");
+            Assert.Equal("Laden", Caption(page, "LoadObjectsButton"));
+            Assert.Equal("Laden", Caption(page, "LoadVideoButton"));
+
+            TapAndWait(page, "LoadObjectsButton");
+            Assert.Equal("Laden (100.0% von 1MB)", Caption(page, "LoadObjectsButton"));
+            Assert.Equal("Laden (0.0% von 2MB)", Caption(page, "LoadVideoButton"));
+            Assert.Equal("Download abgeschlossen", Ui.Find<Label>(page, l => l.StyleId == "DialogInfo").Text);
+            Assert.True(((SettingsViewModel)page.BindingContext).Progress > 0);
+
+            TapAndWait(page, "LoadVideoButton");
+            Assert.Equal("Laden (100.0% von 2MB)", Caption(page, "LoadVideoButton"));
+            TapAndWait(page, "LoadAudioButton");
+            Assert.Equal("Laden (100.0% von 2MB)", Caption(page, "LoadAudioButton"));
+
+            TapAndWait(page, "DeleteVideoButton");
+            Assert.Equal("Alle Videos gelöscht", Ui.Find<Label>(page, l => l.StyleId == "DialogProgress").Text);
+            Assert.Equal("Laden (0.0% von 2MB)", Caption(page, "LoadVideoButton"));
+            TapAndWait(page, "DeleteAudioButton");
+            Assert.Equal("Laden (0.0% von 2MB)", Caption(page, "LoadAudioButton"));
+            TapAndWait(page, "DeleteObjectsButton");
+            Assert.Equal("Laden (0.0% von 1MB)", Caption(page, "LoadObjectsButton"));
+        }
+    }
+}

@@ -2,9 +2,13 @@
 // activity of the Android head and runs its lifecycle (OnCreate, OnStart, OnResume), and later
 // pauses and resumes it when the user leaves and comes back.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Android.App;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 namespace AndroidLauncher
@@ -36,6 +40,20 @@ namespace AndroidLauncher
 
         /// <summary>The user comes back to the app.</summary>
         public static void Resume(Activity activity) => Call(activity, "OnResume");
+
+        /// <summary>The element's children, grandchildren and so on, as the page holds them.</summary>
+        public static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
+
+        /// <summary>A port of 127.0.0.1 that no one listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
 
         static void Call(Activity activity, string method, object[] args = null) =>
             activity.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(activity, args);

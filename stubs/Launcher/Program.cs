@@ -1,17 +1,14 @@
 // Starts the content server stand-in and the app through its MainActivity, waits until the intro
 // page's loading overlay is gone and prints the page shown: its title, labels and buttons.
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using AndroidLauncher;
 using ImpulsServer;
 using LanroTec.Views.ContentViews;
 using Xamarin.Forms;
 
-int port = args.Length > 0 ? int.Parse(args[0]) : FreePort();
+int port = args.Length > 0 ? int.Parse(args[0]) : Launcher.FreePort();
 using var server = new ContentServer(ContentServer.DefaultDataFolder, port);
 server.Start();
 Environment.SetEnvironmentVariable("IMPULS_BASE_URL", server.BaseUrl);
@@ -20,26 +17,14 @@ Console.WriteLine("Content server: " + server.BaseUrl);
 Launcher.Launch();
 var page = Application.Current.MainPage;
 var deadline = DateTime.UtcNow.AddSeconds(60);
-while (Descendants(page).OfType<LoadingView>().Any() && DateTime.UtcNow < deadline)
+while (Launcher.Descendants(page).OfType<LoadingView>().Any() && DateTime.UtcNow < deadline)
     Thread.Sleep(100);
 
 Console.WriteLine("Page shown: " + page.GetType().Name + " \"" + page.Title + "\"");
-foreach (var element in Descendants(page))
+foreach (var element in Launcher.Descendants(page))
 {
     if (element is Label label && !string.IsNullOrEmpty(label.Text))
         Console.WriteLine("  Label:  " + label.Text);
     else if (element is Button button)
         Console.WriteLine("  Button: " + button.Text);
-}
-
-static IEnumerable<Element> Descendants(Element element) =>
-    ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
-
-static int FreePort()
-{
-    var listener = new TcpListener(IPAddress.Loopback, 0);
-    listener.Start();
-    int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-    listener.Stop();
-    return port;
 }

@@ -47,6 +47,12 @@ namespace LanroTec.Tests
             Assert.Contains("© Foto Beispiel", Ui.Texts(header));
             Assert.Contains("Geburtshaus Goethes und Museum der Romantik.", Ui.Texts(header));
             Assert.Contains("(Maria Muster)", Ui.Texts(header));
+            var slide = (View)carousel.ItemTemplate.CreateContent();
+            slide.BindingContext = slides[1];
+            Ui.Tap(slide);
+            TestPhone.WaitUntil(() => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is ImageFullScreenPage full
+                && Ui.Find<Image>(full).Source == slides[1].ImgSource);
+            Application.Current.MainPage.Navigation.PopModalAsync();
 
             Assert.Equal(
                 new[] { ImpulsMediaType.Text, ImpulsMediaType.Picture, ImpulsMediaType.Audio, ImpulsMediaType.Video, ImpulsMediaType.Person, ImpulsMediaType.Painting, ImpulsMediaType.Infobox, ImpulsMediaType.Logo },

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using AndroidLauncher;
 using ImpulsServer;
@@ -32,7 +30,7 @@ namespace LanroTec.Tests
         static TestPhone()
         {
             CopyFolder(ContentServer.DefaultDataFolder, ServerData);
-            Server = new ContentServer(ServerData, FreePort());
+            Server = new ContentServer(ServerData, Launcher.FreePort());
             Server.Start();
             Environment.SetEnvironmentVariable("IMPULS_BASE_URL", Server.BaseUrl);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(runFolder, "app"));
@@ -73,17 +71,7 @@ namespace LanroTec.Tests
             }
         }
 
-        public static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
+        public static IEnumerable<Element> Descendants(Element element) => Launcher.Descendants(element);
 
         static void CopyFolder(string from, string to)
         {

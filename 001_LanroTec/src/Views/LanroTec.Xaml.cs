@@ -10,11 +10,18 @@ namespace LanroTec.Views
         /// </summary>
         private CarouselView carouselView;
 
-        private sealed partial class HeaderTemplateLoader
+        /// <summary>
+        /// What a template loader gets from the page: the page, and the elements around the
+        /// template, nearest first, for resource lookups.
+        /// </summary>
+        private abstract class TemplateLoader
         {
             internal ObjectDetailPage root;
             internal object[] parentValues;
+        }
 
+        private sealed partial class HeaderTemplateLoader : TemplateLoader
+        {
             /// <summary>
             /// This builds a new view tree on each call, so no element is shared between instances
             /// of the template.
@@ -216,73 +223,49 @@ namespace LanroTec.Views
         /// <summary>
         /// A slide of the header's carousel.
         /// </summary>
-        private sealed class CarouselItemTemplateLoader
+        private sealed class CarouselItemTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateCarouselItemTemplate().CreateContent();
         }
 
         /// <summary>
         /// A linked person, location or painting.
         /// </summary>
-        private sealed class ObjectTemplateLoader
+        private sealed class ObjectTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateObjectCell();
         }
 
-        private sealed class TextTemplateLoader
+        private sealed class TextTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateParagraphTemplate().CreateContent();
         }
 
-        private sealed class PictureTemplateLoader
+        private sealed class PictureTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateImageItemTemplate().CreateContent();
         }
 
-        private sealed class AudioTemplateLoader
+        private sealed class AudioTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateAudioVideoTemplate().CreateContent();
         }
 
-        private sealed class VideoTemplateLoader
+        private sealed class VideoTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateAudioVideoTemplate().CreateContent();
         }
 
-        private sealed class InfoBoxTemplateLoader
+        private sealed class InfoBoxTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => root.CreateSectionTemplate().CreateContent();
         }
 
         /// <summary>
         /// A logo: its picture, which opens its link when tapped.
         /// </summary>
-        private sealed class LogoTemplateLoader
+        private sealed class LogoTemplateLoader : TemplateLoader
         {
-            internal ObjectDetailPage root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate()
             {
                 var image = new Image

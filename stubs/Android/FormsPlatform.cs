@@ -27,19 +27,14 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-        public static Context Context { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
-            Context = activity;
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.Register<IDeserializer, PropertiesDeserializer>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
     }
 
@@ -441,11 +436,10 @@ namespace Xamarin.Forms.Platform.Android
 
 namespace Xamarin
 {
+    /// <summary>The maps need no setup off the device.</summary>
     public static class FormsMaps
     {
-        public static bool IsInitialized { get; private set; }
-
-        public static void Init(Activity activity, Bundle bundle) => IsInitialized = true;
+        public static void Init(Activity activity, Bundle bundle) { }
     }
 }
 

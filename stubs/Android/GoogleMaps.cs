@@ -270,14 +270,12 @@ namespace Android.Gms.Maps.Utils.Clustering.View
 
 namespace Android.Gms.Maps.Utils.UI
 {
-    /// <summary>Makes a marker icon: the content view with the text drawn on it.</summary>
+    /// <summary>Makes a marker icon: the text drawn on the content view.</summary>
     public class IconGenerator : Java.Lang.Object
     {
         public IconGenerator(Context context) { }
 
-        public Android.Views.View ContentView { get; private set; }
-
-        public void SetContentView(Android.Views.View contentView) => ContentView = contentView;
+        public void SetContentView(Android.Views.View contentView) { }
         public void SetBackground(Drawable background) { }
         public Bitmap MakeIcon(string text) => new Bitmap(null, text);
     }

@@ -16,8 +16,7 @@ namespace Java.Lang
     public class Object : IDisposable
     {
         public Object() { }
-        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { Handle = handle; }
-        public IntPtr Handle { get; }
+        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
         public void Dispose() { }
     }
 }
@@ -52,7 +51,7 @@ namespace Android.Net
 
 namespace Android.Media
 {
-    public enum Mode { Normal = 0, Ringtone = 1, InCall = 2, InCommunication = 3 }
+    public enum Mode { Normal = 0, InCommunication = 3 }
 
     public class AudioManager : Java.Lang.Object
     {
@@ -66,7 +65,7 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags { Activities = 1 }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, FullSensor = 10 }
+    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
 
     [Flags]
     public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, UiMode = 512, ScreenLayout = 256, SmallestScreenSize = 2048 }
@@ -102,8 +101,6 @@ namespace Android.Content.PM
 
         public void InstallPackage(string packageName, params string[] schemes) => packages[packageName] = schemes;
 
-        public void UninstallPackage(string packageName) => packages.Remove(packageName);
-
         internal bool CanOpen(string scheme)
         {
             foreach (var schemes in packages.Values)
@@ -117,7 +114,7 @@ namespace Android.Content.PM
 namespace Android.Content
 {
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ResetTaskIfNeeded = 0x200000, ClearTop = 0x4000000 }
+    public enum ActivityFlags { NewTask = 0x10000000, ResetTaskIfNeeded = 0x200000 }
 
     public class ActivityNotFoundException : System.Exception
     {
@@ -195,7 +192,6 @@ namespace Android.App
         protected virtual void OnStart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
     }
 }
 

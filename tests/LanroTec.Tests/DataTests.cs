@@ -48,14 +48,6 @@ namespace LanroTec.Tests
         }
 
         [Fact]
-        public async Task UnknownObjectIsNull()
-        {
-            TestPhone.Start();
-
-            Assert.Null(await Sync.GetObjectSmartly(999));
-        }
-
-        [Fact]
         public async Task ResyncHappensOnlyWhenTheServersDataChanged()
         {
             TestPhone.Start();

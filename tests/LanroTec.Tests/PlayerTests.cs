@@ -66,6 +66,9 @@ namespace LanroTec.Tests
             var vm = (MediaPlayerViewModel)page.BindingContext;
 
             TestPhone.WaitUntil(() => vm.Progress > 0);
+            TapImage(page, nameof(MediaPlayerViewModel.PlayPauseCommand));
+            TestPhone.WaitUntil(() => !vm.Playing);
+            System.Threading.Thread.Sleep(200);
             Assert.Equal(vm.ExpiredLength.TotalMilliseconds / vm.TotalLength.TotalMilliseconds, vm.Progress, 6);
 
             vm.DragStartedCommand.Execute(null);

@@ -71,6 +71,8 @@ namespace LanroTec.Tests
             System.Threading.Thread.Sleep(200);
             Assert.Equal(vm.ExpiredLength.TotalMilliseconds / vm.TotalLength.TotalMilliseconds, vm.Progress, 6);
 
+            TapImage(page, nameof(MediaPlayerViewModel.PlayPauseCommand));
+            TestPhone.WaitUntil(() => vm.Playing);
             vm.DragStartedCommand.Execute(null);
             vm.Progress = 0.9;
             System.Threading.Thread.Sleep(300);

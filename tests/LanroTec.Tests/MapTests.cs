@@ -19,8 +19,7 @@ namespace LanroTec.Tests
         static MapPage OpenMap(out MainPage main, out GoogleMap googleMap)
         {
             main = Ui.OpenMainPage();
-            var rows = Ui.Rows(Ui.Find<ListView>(main.Master, l => l.StyleId == "PrimaryListView"));
-            Ui.Find<ListView>(main.Master, l => l.StyleId == "PrimaryListView").NotifyRowTapped(1, rows[1]);
+            Ui.TapMenu(main, "KARTEN");
             var page = Ui.WaitForShown<MapPage>(main);
             var map = Ui.Find<CustomMap>(page);
             TestPhone.WaitUntil(() => map.Pins.Count == 4);

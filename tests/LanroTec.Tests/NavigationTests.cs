@@ -11,21 +11,6 @@ namespace LanroTec.Tests
     {
         static ListView Menu(MainPage main, string name) => Ui.Find<ListView>(main.Master, l => l.StyleId == name);
 
-        static void TapMenu(MainPage main, string title)
-        {
-            foreach (var name in new[] { "PrimaryListView", "SecondaryListView" })
-            {
-                var rows = Ui.Rows(Menu(main, name));
-                int index = rows.FindIndex(c => Ui.Texts(c).Contains(title));
-                if (index >= 0)
-                {
-                    Menu(main, name).NotifyRowTapped(index, rows[index]);
-                    return;
-                }
-            }
-            throw new ArgumentException(title);
-        }
-
         [Fact]
         public void StartButtonOpensTheAtoZWithTheMenuShown()
         {
@@ -50,7 +35,7 @@ namespace LanroTec.Tests
         {
             var main = Ui.OpenMainPage();
 
-            TapMenu(main, item);
+            Ui.TapMenu(main, item);
 
             TestPhone.WaitUntil(() => page.IsInstanceOfType(Ui.Shown(main)) && !main.IsPresented);
             if (title != null)
@@ -62,12 +47,12 @@ namespace LanroTec.Tests
         {
             var main = Ui.OpenMainPage();
             var atoZ = Ui.Shown(main);
-            TapMenu(main, "KARTEN");
+            Ui.TapMenu(main, "KARTEN");
             var map = Ui.WaitForShown<MapPage>(main);
 
-            TapMenu(main, "A-Z");
+            Ui.TapMenu(main, "A-Z");
             TestPhone.WaitUntil(() => Ui.Shown(main) == atoZ);
-            TapMenu(main, "KARTEN");
+            Ui.TapMenu(main, "KARTEN");
 
             TestPhone.WaitUntil(() => Ui.Shown(main) is MapPage && Ui.Shown(main) != map);
             var menuItems = Menu(main, "PrimaryListView").ItemsSource.Cast<PrimarySidemenuItem>();

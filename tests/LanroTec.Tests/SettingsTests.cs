@@ -38,7 +38,7 @@ namespace LanroTec.Tests
         {
             EnlargeMedia();
             var main = Ui.OpenMainPage();
-            Ui.TapRow(Ui.Find<ListView>(main.Master, l => l.StyleId == "SecondaryListView"), c => Ui.Texts(c).Contains("Datenmanagement"));
+            Ui.TapMenu(main, "Datenmanagement");
             var page = Ui.WaitForShown<SettingsPage>(main);
             TestPhone.WaitUntil(() => Caption(page, "LoadAudioButton") == "Laden (0.0% von 2MB)");
             Assert.Equal("Laden", Caption(page, "LoadObjectsButton"));

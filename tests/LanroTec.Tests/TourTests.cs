@@ -11,8 +11,7 @@ namespace LanroTec.Tests
         static TourPage OpenTours(out MainPage main, out ListView list)
         {
             main = Ui.OpenMainPage();
-            var menu = Ui.Find<ListView>(main.Master, l => l.StyleId == "PrimaryListView");
-            Ui.TapRow(menu, 2);
+            Ui.TapMenu(main, "TOUREN");
             var page = Ui.WaitForShown<TourPage>(main);
             var tours = list = Ui.Find<ListView>(page);
             TestPhone.WaitUntil(() => Ui.Rows(tours).Count == 2);

@@ -23,6 +23,21 @@ namespace LanroTec.Tests
             return (MainPage)Application.Current.MainPage;
         }
 
+        /// <summary>Taps the side menu entry with this title.</summary>
+        public static void TapMenu(MainPage main, string title)
+        {
+            foreach (var name in new[] { "PrimaryListView", "SecondaryListView" })
+            {
+                var menu = Find<ListView>(main.Master, l => l.StyleId == name);
+                if (Rows(menu).Any(c => Texts(c).Contains(title)))
+                {
+                    TapRow(menu, c => Texts(c).Contains(title));
+                    return;
+                }
+            }
+            throw new ArgumentException(title);
+        }
+
         public static Page Shown(MainPage mainPage) => ((NavigationPage)mainPage.Detail).CurrentPage;
 
         public static T WaitForShown<T>(MainPage mainPage) where T : Page

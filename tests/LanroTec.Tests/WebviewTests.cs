@@ -12,8 +12,7 @@ namespace LanroTec.Tests
         static string OpenWebview(string menuItem)
         {
             var main = Ui.OpenMainPage();
-            var menu = Ui.Find<ListView>(main.Master, l => l.StyleId == "SecondaryListView");
-            Ui.TapRow(menu, c => Ui.Texts(c).Contains(menuItem));
+            Ui.TapMenu(main, menuItem);
             var page = Ui.WaitForShown<Webview>(main);
             return ((HtmlWebViewSource)Ui.Find<WebView>(page).Source).Html;
         }

@@ -11,6 +11,16 @@ namespace LanroTec.Tests
     {
         static ListView Menu(MainPage main, string name) => Ui.Find<ListView>(main.Master, l => l.StyleId == name);
 
+        static readonly Color Highlighted = Color.FromHex("#EA9200");
+
+        /// <summary>How a menu row shows its title: the colour behind a primary row's title, the text colour of a secondary row.</summary>
+        static Color RowColor(MainPage main, string title)
+        {
+            var label = new[] { "PrimaryListView", "SecondaryListView" }.SelectMany(name => Ui.Rows(Menu(main, name)))
+                .SelectMany(TestPhone.Descendants).OfType<Label>().First(l => l.Text == title);
+            return label.Parent is StackLayout row ? row.BackgroundColor : label.TextColor;
+        }
+
         [Fact]
         public void StartButtonOpensTheAtoZWithTheMenuShown()
         {
@@ -18,9 +28,8 @@ namespace LanroTec.Tests
 
             Assert.IsType<AtoZPage>(Ui.Shown(main));
             Assert.True(main.IsPresented);
-            var menuItems = Menu(main, "PrimaryListView").ItemsSource.Cast<PrimarySidemenuItem>();
-            Assert.True(menuItems.Single(i => i.Id == SidemenuId.AtoZ).Selected);
-            Assert.False(menuItems.Single(i => i.Id == SidemenuId.Karte).Selected);
+            Assert.Equal(Highlighted, RowColor(main, "A-Z"));
+            Assert.Equal(Color.Black, RowColor(main, "KARTEN"));
         }
 
         [Theory]
@@ -40,6 +49,9 @@ namespace LanroTec.Tests
             TestPhone.WaitUntil(() => page.IsInstanceOfType(Ui.Shown(main)) && !main.IsPresented);
             if (title != null)
                 Assert.Equal(title, Ui.Shown(main).Title);
+            Assert.Equal(Highlighted, RowColor(main, item));
+            Assert.Equal(Color.Black, RowColor(main, "A-Z"));
+            Assert.Equal(Color.White, RowColor(main, item == "Impressum" ? "Info" : "Impressum"));
         }
 
         [Fact]

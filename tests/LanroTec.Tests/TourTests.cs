@@ -1,4 +1,5 @@
 using System.Linq;
+using FFImageLoading.Svg.Forms;
 using LanroTec.ViewModels;
 using LanroTec.Views;
 using Xamarin.Forms;
@@ -59,17 +60,28 @@ namespace LanroTec.Tests
             Assert.Equal((8.0466 + 7.9226) / 2, vm.MapSpan.Center.Longitude, 6);
         }
 
+        /// <summary>Sets the checkbox in front of this label, as a tap on it does.</summary>
+        static void Check(TourPage page, string label, bool isChecked)
+        {
+            var text = Ui.Find<Label>(page, l => l.Text == label);
+            var row = ((StackLayout)text.Parent).Children;
+            ((CheckBox)row[row.IndexOf(text) - 1]).IsChecked = isChecked;
+        }
+
+        /// <summary>Taps the title bar's button that shows this icon.</summary>
+        static void TapIcon(TourDetailPage page, string icon) =>
+            Ui.Tap(Ui.Find<ImageButton>(NavigationPage.GetTitleView(page), b => ((SvgImageSource)b.Source).File == icon));
+
         [Fact]
         public void TourTypesAndSearchTextFilterTheTours()
         {
             var page = OpenTours(out _, out var list);
-            var vm = (TourViewModel)page.BindingContext;
 
-            vm.ToggleSpaziergangTourCommand.Execute(null);
+            Check(page, "Spaziergang Touren", false);
             Assert.Equal(new[] { "Dichter im Rheingau" }, Titles(list));
-            vm.ToggleThemenTourCommand.Execute(null);
+            Check(page, "Themen Touren", false);
             Assert.Empty(Titles(list));
-            vm.ToggleSpaziergangTourCommand.Execute(null);
+            Check(page, "Spaziergang Touren", true);
             Assert.Equal(new[] { "Romantisches Frankfurt" }, Titles(list));
             Ui.Find<SearchBar>(page).Text = "FRANK";
             Assert.Equal(new[] { "Romantisches Frankfurt" }, Titles(list));
@@ -81,15 +93,14 @@ namespace LanroTec.Tests
         public void StationsSkipPaintingsAndFilterByTypeAndText()
         {
             var page = OpenTour("Romantisches Frankfurt", out _, out var list);
-            var vm = (TourDetailViewModel)page.BindingContext;
             Assert.Equal(new[] { "Goethe-Haus", "Karoline von Günderrode" }, Titles(list));
 
-            vm.ShowPersonObjectsCommand.Execute(null);
+            TapIcon(page, "icon_person_on.svg");
             Assert.Equal(new[] { "Goethe-Haus" }, Titles(list));
-            vm.ShowPersonObjectsCommand.Execute(null);
-            vm.ShowLocationObjectsCommand.Execute(null);
+            TapIcon(page, "icon_person_off.svg");
+            TapIcon(page, "icon_location_on.svg");
             Assert.Equal(new[] { "Karoline von Günderrode" }, Titles(list));
-            vm.ShowLocationObjectsCommand.Execute(null);
+            TapIcon(page, "icon_location_off.svg");
             Ui.Find<SearchBar>(page).Text = "frankfurt am";
             Assert.Equal(new[] { "Goethe-Haus" }, Titles(list));
         }

@@ -127,7 +127,7 @@ namespace LanroTec.Services
             var objects = await database.GetEntities<ImpulsObject>();
             return pictures.Select(p => ToMediaFile(imageFolder, p.AbsPath, p.Size))
                 .Concat(objects.Where(o => !string.IsNullOrEmpty(o.ThumbRelPath)).Select(o => ToMediaFile(thumbnailFolder, o.ThumbAbsPath, o.ThumbSize)))
-                .ToList();
+                .GroupBy(f => f.CachePath).Select(g => g.First()).ToList();
         }
 
         async Task<List<MediaFile>> AudioFiles() =>

@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
 using Android.Graphics;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -455,9 +456,14 @@ namespace Android.Gms.Maps
 
 namespace Xamarin.Forms.Maps.Android
 {
-    /// <summary>Renderer of a Map: it makes the GoogleMap and calls OnMapReady when it is ready.</summary>
+    /// <summary>
+    /// Renderer of a Map: it makes the GoogleMap and calls OnMapReady when it is ready. Each entry
+    /// of Map.Pins is drawn as a plain marker, drawn anew as the collection changes.
+    /// </summary>
     public class MapRenderer : ViewRenderer<Map, MapView>
     {
+        readonly List<Marker> pinMarkers = new List<Marker>();
+
         public MapRenderer(Context context) : base(context) { }
 
         protected GoogleMap NativeMap { get; private set; }
@@ -473,6 +479,22 @@ namespace Xamarin.Forms.Maps.Android
             }
         }
 
-        protected virtual void OnMapReady(GoogleMap map) { }
+        protected virtual void OnMapReady(GoogleMap map)
+        {
+            Element.Pins.CollectionChanged += (sender, e) => DrawPins(map);
+            DrawPins(map);
+        }
+
+        void DrawPins(GoogleMap map)
+        {
+            lock (pinMarkers)
+            {
+                pinMarkers.ForEach(marker => marker.Remove());
+                pinMarkers.Clear();
+                foreach (var pin in Element.Pins.ToList())
+                    pinMarkers.Add(map.AddMarker(new MarkerOptions()
+                        .SetPosition(new LatLng(pin.Position.Latitude, pin.Position.Longitude)).SetTitle(pin.Label)));
+            }
+        }
     }
 }

@@ -53,12 +53,16 @@ namespace Android.Gms.Maps.Model
 
     public class Marker : Java.Lang.Object
     {
-        internal Marker(MarkerOptions options) { Options = options; }
+        readonly List<Marker> markers;
+        internal Marker(MarkerOptions options, List<Marker> markers) { Options = options; this.markers = markers; }
         internal MarkerOptions Options { get; }
         public LatLng Position => Options.Position;
         public string Title => Options.Title;
         public string Snippet => Options.Snippet;
         public BitmapDescriptor Icon => Options.Icon;
+
+        /// <summary>Takes the marker off its map.</summary>
+        public void Remove() { lock (markers) markers.Remove(this); }
     }
 }
 
@@ -109,12 +113,11 @@ namespace Android.Gms.Maps
 
         public Marker AddMarker(MarkerOptions options)
         {
-            var marker = new Marker(options);
+            var marker = new Marker(options, markers);
             lock (markers) markers.Add(marker);
             return marker;
         }
 
-        public void Clear() { lock (markers) markers.Clear(); }
 
         /// <summary>The camera moves at once and the map reports that it is idle.</summary>
         public void MoveCamera(CameraPosition update)
@@ -219,13 +222,14 @@ namespace Android.Gms.Maps.Utils.Clustering.View
 {
     /// <summary>
     /// Draws a single item as its own marker and a group of two or more as one cluster marker,
-    /// with the hooks before and after each.
+    /// with the hooks before and after each; a new rendering replaces only its own markers.
     /// </summary>
     public class DefaultClusterRenderer : Java.Lang.Object
     {
         const int MinClusterSize = 2;
         readonly GoogleMap map;
         readonly Dictionary<Marker, ICluster> clusterMarkers = new Dictionary<Marker, ICluster>();
+        readonly List<Marker> ownMarkers = new List<Marker>();
 
         public DefaultClusterRenderer(Context context, GoogleMap map, ClusterManager clusterManager) { this.map = map; }
 
@@ -243,7 +247,8 @@ namespace Android.Gms.Maps.Utils.Clustering.View
         {
             lock (clusterMarkers)
             {
-                map.Clear();
+                ownMarkers.ForEach(marker => marker.Remove());
+                ownMarkers.Clear();
                 clusterMarkers.Clear();
                 foreach (var cluster in clusters)
                 {
@@ -253,14 +258,18 @@ namespace Android.Gms.Maps.Utils.Clustering.View
                         {
                             var options = new MarkerOptions().SetPosition(item.Position).SetTitle(item.Title).SetSnippet(item.Snippet);
                             OnBeforeClusterItemRendered((Java.Lang.Object)item, options);
-                            OnClusterItemRendered((Java.Lang.Object)item, map.AddMarker(options));
+                            var marker = map.AddMarker(options);
+                            ownMarkers.Add(marker);
+                            OnClusterItemRendered((Java.Lang.Object)item, marker);
                         }
                     }
                     else
                     {
                         var options = new MarkerOptions().SetPosition(cluster.Position);
                         OnBeforeClusterRendered(cluster, options);
-                        clusterMarkers[map.AddMarker(options)] = cluster;
+                        var marker = map.AddMarker(options);
+                        ownMarkers.Add(marker);
+                        clusterMarkers[marker] = cluster;
                     }
                 }
             }

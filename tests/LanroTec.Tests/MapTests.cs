@@ -22,7 +22,7 @@ namespace LanroTec.Tests
             Ui.TapMenu(main, "KARTEN");
             var page = Ui.WaitForShown<MapPage>(main);
             var map = Ui.Find<CustomMap>(page);
-            TestPhone.WaitUntil(() => map.Pins.Count == 4);
+            TestPhone.WaitUntil(() => map.PinsSource?.Count() == 4);
             googleMap = ((MapRenderer)Ui.CurrentActivity.GetRenderer(map)).Control.Map;
             return page;
         }
@@ -70,6 +70,8 @@ namespace LanroTec.Tests
             AroundMe(page);
             TestPhone.WaitUntil(() => googleMap.Markers.Count == 2);
 
+            // A marker without an icon would be the map's own plain marker for an entry of Map.Pins.
+            Assert.All(googleMap.Markers, m => Assert.NotNull(m.Icon));
             Assert.Equal("3", googleMap.Markers.Single(m => m.Title == null).Icon.Bitmap.Text);
             var marker = MarkerOf(googleMap, "Goethe-Haus");
             Assert.Equal(Resource.Drawable.poi_marker, marker.Icon.ResourceId);

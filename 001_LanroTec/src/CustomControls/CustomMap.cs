@@ -6,15 +6,15 @@ using Xamarin.Forms.Maps;
 namespace LanroTec.CustomControls
 {
     /// <summary>
-    /// Map whose pins, region and zoom can be bound. The platform renderer clusters the pins,
+    /// Map whose pins, region and zoom can be bound. The platform renderer draws PinsSource
+    /// clustered; Map.Pins stays empty, since the map would draw its entries once more. It
     /// reports the zoom back through <see cref="ZoomLevel"/> and runs
     /// <see cref="ClusterClickedCommand"/> when a cluster is tapped.
     /// </summary>
     public class CustomMap : Map
     {
         public static readonly BindableProperty PinsSourceProperty = BindableProperty.Create(
-            nameof(PinsSource), typeof(IEnumerable<CustomPin>), typeof(CustomMap),
-            propertyChanged: (bindable, oldValue, newValue) => ((CustomMap)bindable).UpdatePins((IEnumerable<CustomPin>)newValue));
+            nameof(PinsSource), typeof(IEnumerable<CustomPin>), typeof(CustomMap));
 
         public static readonly BindableProperty MapSpanProperty = BindableProperty.Create(
             nameof(MapSpan), typeof(MapSpan), typeof(CustomMap),
@@ -55,15 +55,6 @@ namespace LanroTec.CustomControls
         {
             get => (ICommand)GetValue(ClusterClickedCommandProperty);
             set => SetValue(ClusterClickedCommandProperty, value);
-        }
-
-        void UpdatePins(IEnumerable<CustomPin> pins)
-        {
-            Pins.Clear();
-            if (pins == null)
-                return;
-            foreach (var pin in pins)
-                Pins.Add(pin);
         }
     }
 }

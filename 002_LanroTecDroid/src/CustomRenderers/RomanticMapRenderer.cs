@@ -31,6 +31,8 @@ namespace LanroTec.Droid.CustomRenderers
 		ClusterManager clusterManager;
 		// Pins by marker position, filled by the cluster renderer and read by the info window.
 		readonly Dictionary<string, CustomPin> pinDict = new Dictionary<string, CustomPin>();
+		// The PinsSource whose changes re-cluster the pins.
+		INotifyCollectionChanged pinsSource;
 
 		public RomanticMapRenderer(Context context) : base(context)
 		{
@@ -43,20 +45,13 @@ namespace LanroTec.Droid.CustomRenderers
 		/// </summary>
 		public Pin GetPinForClusterItem(RomanticClusterItem item)
 		{
-			return Element?.Pins.OfType<CustomPin>().FirstOrDefault(pin => pin.ObjectId == item?.Id);
+			return CustomMap?.PinsSource?.FirstOrDefault(pin => pin.ObjectId == item?.Id);
 		}
 
 		protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Map> e)
 		{
-			if (e.OldElement != null)
-			{
-				e.OldElement.Pins.CollectionChanged -= OnPinsChanged;
-			}
-			if (e.NewElement != null)
-			{
-				e.NewElement.Pins.CollectionChanged += OnPinsChanged;
-			}
 			base.OnElementChanged(e);
+			WatchPinsSource();
 		}
 
 		protected override void OnMapReady(GoogleMap map)
@@ -81,6 +76,24 @@ namespace LanroTec.Droid.CustomRenderers
 			if (e.PropertyName == CustomMap.MapSpanProperty.PropertyName)
 			{
 				MoveCamera(CustomMap.MapSpan);
+			}
+			else if (e.PropertyName == CustomMap.PinsSourceProperty.PropertyName)
+			{
+				WatchPinsSource();
+				AddClusterItems();
+			}
+		}
+
+		void WatchPinsSource()
+		{
+			if (pinsSource != null)
+			{
+				pinsSource.CollectionChanged -= OnPinsChanged;
+			}
+			pinsSource = CustomMap?.PinsSource as INotifyCollectionChanged;
+			if (pinsSource != null)
+			{
+				pinsSource.CollectionChanged += OnPinsChanged;
 			}
 		}
 
@@ -127,7 +140,7 @@ namespace LanroTec.Droid.CustomRenderers
 			{
 				pinDict.Clear();
 				clusterManager.ClearItems();
-				foreach (var pin in Element.Pins.OfType<CustomPin>().ToList())
+				foreach (var pin in CustomMap?.PinsSource?.ToList() ?? new List<CustomPin>())
 				{
 					clusterManager.AddItem(new RomanticClusterItem(pin.Position.Latitude, pin.Position.Longitude)
 					{

@@ -118,7 +118,6 @@ namespace Android.Gms.Maps
             return marker;
         }
 
-
         /// <summary>The camera moves at once and the map reports that it is idle.</summary>
         public void MoveCamera(CameraPosition update)
         {

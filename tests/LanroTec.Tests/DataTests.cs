@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using LanroTec.Services;
@@ -56,18 +55,11 @@ namespace LanroTec.Tests
             await Sync.ReSyncIfNeccessary();
             Assert.True((await Database.GetObjectWithDetailsAsync("4")).HasDetails);
 
-            var file = Path.Combine(TestPhone.ServerData, "objects.json");
-            var original = File.ReadAllText(file);
-            File.WriteAllText(file, original.Replace("\"Kloster Eberbach\"", "\"Kloster Eberbach im Rheingau\""));
-            try
+            using (TestPhone.ChangeServerObjects("\"Kloster Eberbach\"", "\"Kloster Eberbach im Rheingau\""))
             {
                 await Sync.ReSyncIfNeccessary();
                 Assert.Equal("Kloster Eberbach im Rheingau", (await Database.GetObjectWithDetailsAsync("6")).Title);
                 Assert.False((await Database.GetObjectWithDetailsAsync("4")).HasDetails);
-            }
-            finally
-            {
-                File.WriteAllText(file, original);
             }
         }
 

@@ -38,21 +38,7 @@ namespace LanroTec.Tests
         {
             EnlargeMedia();
             // The study's picture shows the staircase's file too: two pictures share one file.
-            var file = Path.Combine(TestPhone.ServerData, "objects.json");
-            var original = File.ReadAllText(file);
-            File.WriteAllText(file, original.Replace("media/images/arbeitszimmer.jpg", "media/images/treppenhaus.jpg"));
-            try
-            {
-                LoadAndDelete();
-            }
-            finally
-            {
-                File.WriteAllText(file, original);
-            }
-        }
-
-        static void LoadAndDelete()
-        {
+            using var sharedFile = TestPhone.ChangeServerObjects("media/images/arbeitszimmer.jpg", "media/images/treppenhaus.jpg");
             var main = Ui.OpenMainPage();
             Ui.TapMenu(main, "Datenmanagement");
             var page = Ui.WaitForShown<SettingsPage>(main);

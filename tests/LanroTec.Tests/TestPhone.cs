@@ -60,6 +60,22 @@ namespace LanroTec.Tests
             DependencyService.RegisterSingleton(new ObjectSynchronizationService());
         }
 
+        /// <summary>Replaces a text in the server's objects.json until the result is disposed.</summary>
+        public static IDisposable ChangeServerObjects(string oldText, string newText)
+        {
+            var file = Path.Combine(ServerData, "objects.json");
+            var original = File.ReadAllText(file);
+            File.WriteAllText(file, original.Replace(oldText, newText));
+            return new Restore(() => File.WriteAllText(file, original));
+        }
+
+        sealed class Restore : IDisposable
+        {
+            readonly Action restore;
+            public Restore(Action restore) { this.restore = restore; }
+            public void Dispose() => restore();
+        }
+
         public static void WaitUntil(Func<bool> condition, int seconds = 10)
         {
             var deadline = DateTime.UtcNow.AddSeconds(seconds);

@@ -1,8 +1,10 @@
 // Stand-in for the Mono.Android members that the Android head calls. There is no device here:
 // an activity is a plain object, the application context keeps the device's state (installed
-// packages, started activities, audio routing), and views are plain objects that hold what is set.
+// packages, started activities, audio routing), and views are plain objects that hold what is set;
+// as on Android, only the thread that made a view hierarchy may touch its image views.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
@@ -221,6 +223,7 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         readonly Dictionary<int, View> children = new Dictionary<int, View>();
+        Thread thread = Thread.CurrentThread;
 
         public View(Context context) { Context = context; }
         public Context Context { get; }
@@ -229,8 +232,17 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View
         {
             if (!children.TryGetValue(id, out var view))
+            {
                 children[id] = view = (View)Activator.CreateInstance(typeof(T), Context);
+                view.thread = thread;
+            }
             return (T)view;
+        }
+
+        protected void CheckThread()
+        {
+            if (Thread.CurrentThread != thread)
+                throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
         }
     }
 
@@ -251,8 +263,8 @@ namespace Android.Widget
         public int ImageResource { get; private set; }
         public Bitmap ImageBitmap { get; private set; }
 
-        public void SetImageResource(int resId) { ImageResource = resId; ImageBitmap = null; }
-        public void SetImageBitmap(Bitmap bitmap) { ImageBitmap = bitmap; ImageResource = 0; }
+        public void SetImageResource(int resId) { CheckThread(); ImageResource = resId; ImageBitmap = null; }
+        public void SetImageBitmap(Bitmap bitmap) { CheckThread(); ImageBitmap = bitmap; ImageResource = 0; }
     }
 
     public class TextView : View

@@ -81,7 +81,8 @@ namespace LanroTec.Tests
             Assert.Equal("Goethe-Haus", window.FindViewById<TextView>(Resource.Id.markerLabelTitle).Text);
             Assert.Equal("Frankfurt am Main", window.FindViewById<TextView>(Resource.Id.markerLabelContent).Text);
             var thumbnail = File.ReadAllBytes(Path.Combine(TestPhone.ServerData, "media/thumbnails/goethehaus.jpg"));
-            TestPhone.WaitUntil(() => window.FindViewById<ImageView>(Resource.Id.markerIconView).ImageBitmap?.Bytes?.SequenceEqual(thumbnail) == true);
+            // The thumbnail is set before the window is shown, on the thread that shows it.
+            Assert.Equal(thumbnail, window.FindViewById<ImageView>(Resource.Id.markerIconView).ImageBitmap?.Bytes);
         }
     }
 }

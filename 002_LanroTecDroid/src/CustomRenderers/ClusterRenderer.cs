@@ -73,7 +73,7 @@ namespace LanroTec.Droid.CustomRenderers
 			// representing the ClusterItem (p0) BEFORE the marker is drawn on the map.
 			BitmapDescriptor icon = BitmapDescriptorFactory.FromResource(Resource.Drawable.poi_marker);
 			p1.SetIcon(icon);
-			p1.SetTitle(p1.Title);
+			p1.SetTitle(((RomanticClusterItem)p0).Title);
 		}
 
 		protected override void OnBeforeClusterRendered(ICluster p0, MarkerOptions p1)

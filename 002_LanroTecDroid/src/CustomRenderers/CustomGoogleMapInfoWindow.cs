@@ -71,13 +71,18 @@ namespace LanroTec.Droid.CustomRenderers
 				// The placeholder is set first, so it remains shown if the thumbnail does not load
 				// in time.
 				imageview.SetImageResource(Resource.Drawable.defbubble);
-				_ = Task.Run(async () =>
+				var thumbnail = Task.Run(async () =>
 				{
 
 					ImageSource source = cachingMediaService.GetImageSource(pin.Thumbnail.AddBaseUrl());
-					Android.Graphics.Bitmap img = await source.GetHandler().LoadImageAsync(source, context);
-					imageview.SetImageBitmap(img);
-				}).Wait(200); // wait just for 200 ms (or less)
+					return await source.GetHandler().LoadImageAsync(source, context);
+				});
+				// The thumbnail is set here, on the thread that shows the view, and only when it has
+				// loaded in time; a later one never lands in the shared view.
+				if (thumbnail.Wait(200)) // wait just for 200 ms (or less)
+				{
+					imageview.SetImageBitmap(thumbnail.Result);
+				}
 			} else
 			{
 				imageview.SetImageResource(Resource.Drawable.defbubble);

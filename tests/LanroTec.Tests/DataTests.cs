@@ -55,7 +55,7 @@ namespace LanroTec.Tests
             await Sync.ReSyncIfNeccessary();
             Assert.True((await Database.GetObjectWithDetailsAsync("4")).HasDetails);
 
-            using (TestPhone.ChangeServerObjects("\"Kloster Eberbach\"", "\"Kloster Eberbach im Rheingau\""))
+            using (TestPhone.ChangeServerFile("objects.json", "\"Kloster Eberbach\"", "\"Kloster Eberbach im Rheingau\""))
             {
                 await Sync.ReSyncIfNeccessary();
                 Assert.Equal("Kloster Eberbach im Rheingau", (await Database.GetObjectWithDetailsAsync("6")).Title);

@@ -16,7 +16,11 @@ namespace LanroTec.Tests
     {
         static MediaPlayerPage OpenPlayer(ImpulsMediaType type, out MainPage main)
         {
-            var detail = ObjectDetailTests.OpenDetail("Goethe-Haus", out main);
+            return TapMedia(ObjectDetailTests.OpenDetail("Goethe-Haus", out main), type, main);
+        }
+
+        static MediaPlayerPage TapMedia(Page detail, ImpulsMediaType type, MainPage main)
+        {
             var list = Ui.Find<ListView>(detail);
             Ui.TapInRow(Ui.Rows(list).First(c => ((ObjectDetailReference)c.BindingContext).Type == type));
             var page = Ui.WaitForShown<MediaPlayerPage>(main);
@@ -57,6 +61,10 @@ namespace LanroTec.Tests
             TestPhone.WaitUntil(() => vm.Playing);
             main.Detail.Navigation.PopAsync();
             TestPhone.WaitUntil(() => CrossMediaManager.Current.State == MediaPlayerState.Stopped && !vm.Playing);
+
+            // The player opened again: the closed page's view model no longer follows it.
+            TapMedia(Ui.Shown(main), ImpulsMediaType.Audio, main);
+            Assert.False(vm.Playing);
         }
 
         [Fact]
@@ -92,7 +100,8 @@ namespace LanroTec.Tests
             TestPhone.WaitUntil(() => audio.Mode != mode);
             bool earpiece = audio.Mode == Android.Media.Mode.InCommunication;
             Assert.Equal(earpiece, !audio.SpeakerphoneOn);
-            TestPhone.WaitUntil(() => vm.SpeakerOn == earpiece);
+            // The toggle has finished: a tap while it runs is not taken.
+            TestPhone.WaitUntil(() => vm.SpeakerOn == earpiece && vm.ToggleSpeakerCommand.CanExecute());
 
             TapImage(page, nameof(MediaPlayerViewModel.ToggleSpeakerCommand));
             TestPhone.WaitUntil(() => audio.Mode == mode);

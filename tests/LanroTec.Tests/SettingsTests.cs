@@ -28,6 +28,8 @@ namespace LanroTec.Tests
             var vm = (SettingsViewModel)page.BindingContext;
             Ui.Tap(Ui.Find<Button>(page, b => b.StyleId == button));
             TestPhone.WaitUntil(() => vm.LoadingDialogVisible);
+            // While one runs, no other load or delete can start.
+            Assert.All(TestPhone.Descendants(page).OfType<Button>().Where(b => b.StyleId != "CancelButton"), b => Assert.False(b.IsEnabled, b.StyleId));
             TestPhone.WaitUntil(() => !vm.LoadingDialogVisible && !vm.IsCommandRunning);
         }
 
@@ -38,7 +40,7 @@ namespace LanroTec.Tests
         {
             EnlargeMedia();
             // The study's picture shows the staircase's file too: two pictures share one file.
-            using var sharedFile = TestPhone.ChangeServerObjects("media/images/arbeitszimmer.jpg", "media/images/treppenhaus.jpg");
+            using var sharedFile = TestPhone.ChangeServerFile("objects.json", "media/images/arbeitszimmer.jpg", "media/images/treppenhaus.jpg");
             var main = Ui.OpenMainPage();
             Ui.TapMenu(main, "Datenmanagement");
             var page = Ui.WaitForShown<SettingsPage>(main);
@@ -64,6 +66,20 @@ namespace LanroTec.Tests
             Assert.Equal("Laden (0.0% von 2MB)", Caption(page, "LoadAudioButton"));
             TapAndWait(page, "DeleteObjectsButton");
             Assert.Equal("Laden (0.0% von 1MB)", Caption(page, "LoadObjectsButton"));
+
+            // The server has lost the audio file: the dialog says the download failed.
+            var audio = Path.Combine(TestPhone.ServerData, "media/audio/goethehaus.wav");
+            File.Move(audio, audio + ".moved");
+            try
+            {
+                TapAndWait(page, "LoadAudioButton");
+            }
+            finally
+            {
+                File.Move(audio + ".moved", audio);
+            }
+            Assert.Equal("Download fehlgeschlagen", Ui.Find<Label>(page, l => l.StyleId == "DialogTitle").Text);
+            Assert.Equal("Laden (0.0% von 2MB)", Caption(page, "LoadAudioButton"));
         }
     }
 }

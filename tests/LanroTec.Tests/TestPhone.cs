@@ -60,10 +60,10 @@ namespace LanroTec.Tests
             DependencyService.RegisterSingleton(new ObjectSynchronizationService());
         }
 
-        /// <summary>Replaces a text in the server's objects.json until the result is disposed.</summary>
-        public static IDisposable ChangeServerObjects(string oldText, string newText)
+        /// <summary>Replaces a text in a file of the server's data until the result is disposed.</summary>
+        public static IDisposable ChangeServerFile(string name, string oldText, string newText)
         {
-            var file = Path.Combine(ServerData, "objects.json");
+            var file = Path.Combine(ServerData, name);
             var original = File.ReadAllText(file);
             File.WriteAllText(file, original.Replace(oldText, newText));
             return new Restore(() => File.WriteAllText(file, original));

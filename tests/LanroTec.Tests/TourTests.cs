@@ -1,7 +1,10 @@
+using System.IO;
 using System.Linq;
 using FFImageLoading.Svg.Forms;
+using LanroTec.Services;
 using LanroTec.ViewModels;
 using LanroTec.Views;
+using SQLite;
 using Xamarin.Forms;
 using Xunit;
 
@@ -58,6 +61,45 @@ namespace LanroTec.Tests
             TestPhone.WaitUntil(() => vm.PinsSource.Count == 3 && vm.MapSpan != null);
             Assert.Equal((50.0428 + 49.9808) / 2, vm.MapSpan.Center.Latitude, 6);
             Assert.Equal((8.0466 + 7.9226) / 2, vm.MapSpan.Center.Longitude, 6);
+        }
+
+        [Fact]
+        public void ATourWithoutTypeOrWithAMissingStationObjectLeavesTheOthersListed()
+        {
+            using var noType = TestPhone.ChangeServerFile("tours.json", "\"FK_Tourtype\": \"2\"", "\"FK_Tourtype\": null");
+            using var missingObject = TestPhone.ChangeServerFile("tours.json", "{ \"FK_Objekt\": \"1\" }", "{ \"FK_Objekt\": \"99\" }");
+            var main = Ui.OpenMainPage();
+            Ui.TapMenu(main, "TOUREN");
+            var list = Ui.Find<ListView>(Ui.WaitForShown<TourPage>(main));
+
+            TestPhone.WaitUntil(() => Ui.Rows(list).Count == 1);
+            Assert.Equal(new[] { "Romantisches Frankfurt", "1", "Stationen", "2 Stunden" }, Ui.Texts(Ui.Rows(list)[0]));
+        }
+
+        [Fact]
+        public void SearchTextAndMapTapWhileTheStationsLoadWaitForThem()
+        {
+            OpenTours(out var main, out var tours);
+            TourDetailPage page;
+            // Another connection holds the database, so the stations are still loading while the
+            // user types and taps; the app's queries wait for it.
+            var file = Path.Combine(ImpulsDataBase.DataFolder, "impuls.db3");
+            new SQLiteAsyncConnection(file).GetConnection().BusyTimeout = System.TimeSpan.FromSeconds(10);
+            using (var busy = new SQLiteConnection(file))
+            {
+                busy.Execute("BEGIN EXCLUSIVE");
+                Ui.TapRow(tours, c => Ui.Texts(c).First() == "Romantisches Frankfurt");
+                page = Ui.WaitForShown<TourDetailPage>(main);
+                Ui.Find<SearchBar>(page).Text = "frankfurt am";
+                Ui.Tap(Ui.Find<ImageButton>(NavigationPage.GetTitleView(page)));
+                Assert.Empty(Ui.Rows(Ui.Find<ListView>(page)));
+            }
+
+            var vm = (MapViewModel)Ui.WaitForShown<MapPage>(main).BindingContext;
+            TestPhone.WaitUntil(() => vm.PinsSource.Count == 1 && vm.MapSpan != null);
+            Assert.Equal(50.111, vm.MapSpan.Center.Latitude, 4);
+            main.Detail.Navigation.PopAsync();
+            Assert.Equal(new[] { "Goethe-Haus" }, Titles(Ui.Find<ListView>(page)));
         }
 
         /// <summary>Sets the checkbox in front of this label, as a tap on it does.</summary>

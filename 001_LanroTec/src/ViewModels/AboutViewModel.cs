@@ -12,7 +12,7 @@ namespace LanroTec.ViewModels
         public AboutViewModel()
         {
             Title = "About";
-            OpenWebCommand = new Command(() => Launcher.CanOpenAsync(new System.Uri("https://xamarin.com/platform")));
+            OpenWebCommand = new Command(() => Launcher.OpenAsync(new System.Uri("https://xamarin.com/platform")));
         }
 
         public ICommand OpenWebCommand { get; }

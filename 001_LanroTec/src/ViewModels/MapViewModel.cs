@@ -67,9 +67,9 @@ namespace LanroTec.ViewModels
 
             ShowUserLocation = false;
             CenterMap();
-            // Pins are loaded off the UI thread so the constructor returns at once. PinsSource is
-            // replaced when loading finishes.
-            Task.Run(() => CreatePinsAsync());
+            // Pins are loaded after the constructor returns, on the main thread that shows them.
+            // PinsSource is replaced when loading finishes.
+            Device.BeginInvokeOnMainThread(async () => await CreatePinsAsync());
         }
 
         public MapViewModel(IEnumerable<string> objectIds)
@@ -80,7 +80,7 @@ namespace LanroTec.ViewModels
             ShowUserLocation = false;
             // No default centering happens here. The span is fitted to the given objects once
             // their pins are built.
-            Task.Run(() => CreatePinsAsync(objectIds));
+            Device.BeginInvokeOnMainThread(async () => await CreatePinsAsync(objectIds));
         }
 
         public void CenterMap()
@@ -134,10 +134,16 @@ namespace LanroTec.ViewModels
         public MapRegionSelection Overlay { get; internal set; }
 
         /// <summary>
-        /// Expects at least one pin; First and Last need a non-empty PinsSource.
+        /// Without any pin there is nothing to fit, and the map shows its default view.
         /// </summary>
         private void SetMapspanToShowAllPins()
         {
+            if (PinsSource.Count == 0)
+            {
+                CenterMap();
+                return;
+            }
+
             // calculate min and max position
             var sortedPinsAscendingByLatitude = PinsSource.OrderBy(pin => pin.Position.Latitude);
             var sortedPinsAscendingByLongitude = PinsSource.OrderBy(pin => pin.Position.Longitude);

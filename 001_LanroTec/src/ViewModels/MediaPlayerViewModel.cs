@@ -74,8 +74,8 @@ namespace LanroTec.ViewModels
         private IMediaManager MediaPlayer => CrossMediaManager.Current;
 
         /// <summary>
-        /// The player events are subscribed here and never unsubscribed in this class, so each
-        /// instance stays attached to the shared player for as long as the player lives.
+        /// The player events are subscribed here and removed by Stop, which the page runs when it
+        /// goes away, so a view model of a closed page no longer follows the shared player.
         /// </summary>
         public MediaPlayerViewModel(string referenceId, ImpulsMediaType mediaType)
         {
@@ -106,9 +106,9 @@ namespace LanroTec.ViewModels
             // drags.
             PropertyChanged += OnPropertyChanged;
 
-            // Loading is started without awaiting, so properties fill in after construction and
-            // exceptions from InitializeAsync are not observed by the caller.
-            Task.Run(InitializeAsync);
+            // Loading is started without awaiting, so properties fill in after construction, on
+            // the main thread that shows them.
+            Device.BeginInvokeOnMainThread(async () => await InitializeAsync());
         }
 
         /// <summary>
@@ -281,6 +281,12 @@ namespace LanroTec.ViewModels
         private async Task Stop()
         {
             await MediaPlayer.Stop();
+            MediaPlayer.StateChanged -= StateChanged;
+            MediaPlayer.BufferedChanged -= BufferedChanged;
+            MediaPlayer.PositionChanged -= PositionChanged;
+            MediaPlayer.MediaItemFinished -= MediaItemFinished;
+            MediaPlayer.MediaItemChanged -= MediaItemChanged;
+            MediaPlayer.PropertyChanged -= OnPropertyChanged;
         }
 
         private async Task Previous()

@@ -44,12 +44,16 @@ namespace LanroTec.ViewModels
         public bool IsCommandRunning
         {
             get { return _isCommandRunning; }
-            // Only LoadObjectsCommand is told to re-query CanExecute here; the other five commands
-            // are not notified when the flag changes.
+            // Every command is told to re-query CanExecute, so all six buttons follow the flag.
             set
             {
                 SetProperty(ref _isCommandRunning, value);
                 (LoadObjectsCommand as AsyncCommand).RaiseCanExecuteChanged();
+                LoadAudioCommand.RaiseCanExecuteChanged();
+                LoadVideoCommand.RaiseCanExecuteChanged();
+                DeleteObjectsCommand.RaiseCanExecuteChanged();
+                DeleteAudioCommand.RaiseCanExecuteChanged();
+                DeleteVideoCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -122,9 +126,9 @@ namespace LanroTec.ViewModels
             DeleteVideoCommand = new AsyncCommand(DeleteVideoAsync, () => !IsCommandRunning);
             CancelCommand = new Command(Cancel);
 
-            // Fire-and-forget: button titles fill in after construction, and any exception from
-            // the size queries is not observed.
-            Task.Run(async () => await RefreshButtonTitles());
+            // Button titles fill in after construction, on the main thread that shows them; an
+            // exception from the size queries is raised there.
+            Device.BeginInvokeOnMainThread(async () => await RefreshButtonTitles());
         }
 
         /// <summary>
@@ -145,9 +149,9 @@ namespace LanroTec.ViewModels
                 downloadedMbs = downloaded / 1024 / 1024;
                 var totalImages = await cachingMediaService.GetSizeOfAllImagesAsync();
                 var totalImagesMbs = totalImages / 1024 / 1024;
-                // Computed in double: a total under 1 MB makes totalImagesMbs 0, so this yields
-                // infinity or NaN instead of throwing. Example: 45 of 120 MB gives 37.5.
-                var percentLoaded = (100.0 / totalImagesMbs) * downloadedMbs;
+                // Computed in double; a total under 1 MB makes totalImagesMbs 0 and shows 0 percent.
+                // Example: 45 of 120 MB gives 37.5.
+                var percentLoaded = totalImagesMbs > 0 ? (100.0 / totalImagesMbs) * downloadedMbs : 0;
                 LoadingObjectsAndImagesButtonText = $"Laden ({percentLoaded:0.0}% von {totalImagesMbs}MB)";
             }
             else
@@ -160,7 +164,7 @@ namespace LanroTec.ViewModels
             downloadedMbs = downloaded / 1024 / 1024;
             var totalAudios = await cachingMediaService.GetSizeOfAllAudiosAsync();
             var totalAudiosMbs = totalAudios / 1024 / 1024;
-            var percentLoadedAudios = (100.0 / totalAudiosMbs) * downloadedMbs;
+            var percentLoadedAudios = totalAudiosMbs > 0 ? (100.0 / totalAudiosMbs) * downloadedMbs : 0;
             LoadingAudiosButtonText = $"Laden ({percentLoadedAudios:0.0}% von {totalAudiosMbs}MB)";
 
             if (allObjectsCached)
@@ -169,7 +173,7 @@ namespace LanroTec.ViewModels
                 downloadedMbs = downloaded / 1024 / 1024;
                 var totalVideos = await cachingMediaService.GetSizeOfAllVideosAsync();
                 var totalVideosMbs = totalVideos / 1024 / 1024;
-                var percentLoadedVideos = (100.0 / totalVideosMbs) * downloadedMbs;
+                var percentLoadedVideos = totalVideosMbs > 0 ? (100.0 / totalVideosMbs) * downloadedMbs : 0;
                 LoadingVideosButtonText = $"Laden ({percentLoadedVideos:0.0}% von {totalVideosMbs}MB)";
             }
             else
@@ -263,6 +267,9 @@ namespace LanroTec.ViewModels
             }
             catch (Exception)
             {
+                DialogTitleText = $"Download fehlgeschlagen";
+                DialogInfoText = $"Die Daten konnten nicht geladen werden, bitte versuchen Sie es später erneut.";
+                DialogProgressText = $"";
             }
             finally
             {
@@ -292,15 +299,15 @@ namespace LanroTec.ViewModels
                 // data.
                 cachingMediaService.EmptyImageFolder();
                 cachingMediaService.EmptyThumbnailFolder();
+                // Set only once both folders are empty; a failure shows its own text.
+                DialogProgressText = $"Alle Daten gelöscht";
             }
             catch (Exception)
             {
+                DialogProgressText = $"Die Daten konnten nicht gelöscht werden";
             }
             finally
             {
-                // Set in finally, so this success text also appears if emptying a folder threw.
-                DialogProgressText = $"Alle Daten gelöscht";
-
                 // Here captions refresh before the delay, unlike the load methods, which refresh
                 // after hiding the dialog.
                 await RefreshButtonTitles();
@@ -352,6 +359,9 @@ namespace LanroTec.ViewModels
             }
             catch (Exception)
             {
+                DialogTitleText = $"Download fehlgeschlagen";
+                DialogInfoText = $"Die Daten konnten nicht geladen werden, bitte versuchen Sie es später erneut.";
+                DialogProgressText = $"";
             }
             finally
             {
@@ -375,14 +385,14 @@ namespace LanroTec.ViewModels
                 LoadingDialogVisible = true;
 
                 cachingMediaService.EmptyAudioFolder();
+                DialogProgressText = $"Alle Audiodaten gelöscht";
             }
             catch (Exception)
             {
+                DialogProgressText = $"Die Audiodaten konnten nicht gelöscht werden";
             }
             finally
             {
-                DialogProgressText = $"Alle Audiodaten gelöscht";
-
                 await RefreshButtonTitles();
                 await Task.Delay(2000);
                 LoadingDialogVisible = false;
@@ -441,6 +451,9 @@ namespace LanroTec.ViewModels
             }
             catch (Exception)
             {
+                DialogTitleText = $"Download fehlgeschlagen";
+                DialogInfoText = $"Die Daten konnten nicht geladen werden, bitte versuchen Sie es später erneut.";
+                DialogProgressText = $"";
             }
             finally
             {
@@ -464,14 +477,14 @@ namespace LanroTec.ViewModels
                 LoadingDialogVisible = true;
 
                 cachingMediaService.EmptyVideoFolder();
+                DialogProgressText = $"Alle Videos gelöscht";
             }
             catch (Exception)
             {
+                DialogProgressText = $"Die Videos konnten nicht gelöscht werden";
             }
             finally
             {
-                DialogProgressText = $"Alle Videos gelöscht";
-
                 await RefreshButtonTitles();
                 await Task.Delay(2000);
                 LoadingDialogVisible = false;

@@ -33,6 +33,10 @@ namespace LanroTec.ViewModels
         /// until LoadItemsAsync completes.
         /// </summary>
         private List<ObjectListItem> allItems;
+        /// <summary>
+        /// The load started by the constructor; OpenMap waits for it.
+        /// </summary>
+        private Task loadItems;
         string tourId;
 
         public ObservableCollection<ObjectListItem> ListItemSource
@@ -90,14 +94,15 @@ namespace LanroTec.ViewModels
             // FilterItems.
             PropertyChanged += PropertyChangedHandler;
 
-            // Fire-and-forget load; until it completes allItems is null, so a filter change or map
-            // tap before then would fail.
-            Task.Run(async () => await LoadItemsAsync());
+            // Loads on the main thread that shows the list; until it completes allItems is null, so
+            // FilterItems does nothing and OpenMap waits for it.
+            loadItems = Device.InvokeOnMainThreadAsync(LoadItemsAsync);
         }
 
         private async Task OpenMap()
         {
             // The map receives every tour item, ignoring the current filters.
+            await loadItems;
             var ids = allItems.Select(item => item.Id).ToList();
 
 
@@ -112,8 +117,8 @@ namespace LanroTec.ViewModels
                 case nameof(ShowLocationObjects):
                 case nameof(ShowPaintingObjects):
                 case nameof(ShowPersonObjects):
-                    // Reached before loading finishes if a filter is set early, while allItems is
-                    // still null.
+                    // Reached before loading finishes if a filter is set early; LoadItemsAsync then
+                    // filters once it is done.
                     FilterItems();
                     break;
             }
@@ -163,6 +168,9 @@ namespace LanroTec.ViewModels
 
         private void FilterItems()
         {
+            // Guards against filter changes that arrive before loading has finished.
+            if (allItems == null) return;
+
             // An item must match an enabled type and, when text is set, the text in title or
             // subtitle ignoring case; items of other types never show.
             var filteredItems = allItems.Where(item =>

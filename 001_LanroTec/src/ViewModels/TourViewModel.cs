@@ -101,8 +101,8 @@ namespace LanroTec.ViewModels
             // checkbox rebuilds the list from allItems.
             PropertyChanged += PropertyChangedHandler;
 
-            // Load the tours
-            Task.Run(LoadItemsAsync);
+            // Load the tours on the main thread that shows them
+            Device.BeginInvokeOnMainThread(async () => await LoadItemsAsync());
         }
 
         /// <summary>
@@ -166,14 +166,13 @@ namespace LanroTec.ViewModels
                     station.ImpulsObject = impulsObject;
                 }
 
-                // Painting stations are removed after loading, so StationCount counts only the
-                // remaining stations. A station whose object was not found has a null
-                // ImpulsObject, and reading its Type throws here.
-                tour.Stations = tour.Stations.Where(s => s.ImpulsObject.Type != ImpulsObjectType.Painting).ToList();
+                // Painting stations and stations whose object was not found are removed after
+                // loading, so StationCount counts only the remaining stations.
+                tour.Stations = tour.Stations.Where(s => s.ImpulsObject != null && s.ImpulsObject.Type != ImpulsObjectType.Painting).ToList();
             }
 
-            // Runs on the background thread, so the ListItemSource assignment inside FilterItems
-            // also happens off the UI thread.
+            // Runs on the main thread, so the ListItemSource assignment inside FilterItems happens
+            // there too.
             allItems = tours.Select(CreateTourViewModelItem).ToList();
             FilterItems();
         }
@@ -190,8 +189,8 @@ namespace LanroTec.ViewModels
                                          // Only Tourtype "1" (tied to Spaziergang) and "2" (tied
                                          // to Themen) can pass; any other value, null included, is
                                          // always hidden.
-                                         if (item.Tourtype.Equals("1") && ShowSpaziergangTouren) return true;
-                                         if (item.Tourtype.Equals("2") && ShowThemenTouren) return true;
+                                         if (item.Tourtype == "1" && ShowSpaziergangTouren) return true;
+                                         if (item.Tourtype == "2" && ShowThemenTouren) return true;
                                          return false;
                                      })
                                  .Where(item => string.IsNullOrWhiteSpace(FilterText) || item.Title.ContainsIgnoreCase(FilterText))

@@ -14,7 +14,7 @@ namespace LanroTec
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
-        private DateTime dt;
+        private DateTime sleptAt;
 
         public App()
         {
@@ -36,7 +36,7 @@ namespace LanroTec
         protected override async void OnSleep()
         {
             // OnResume reads this to measure time in the background.
-            dt = DateTime.Now;
+            sleptAt = DateTime.Now;
             await CrossMediaManager.Current.Pause();
         }
 
@@ -44,7 +44,7 @@ namespace LanroTec
         {
             // Idle time counts from the last OnSleep; after more than thirty minutes away, the app
             // returns to the intro page.
-            if (DateTime.Now - dt > TimeSpan.FromMinutes(30))
+            if (DateTime.Now - sleptAt > TimeSpan.FromMinutes(30))
             {
                 await Navigator.NavigateBackToIntroPage();
             }

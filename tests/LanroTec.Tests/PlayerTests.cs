@@ -136,7 +136,7 @@ namespace LanroTec.Tests
 
             Launcher.Pause(activity);
             // The app measures the time away from the moment it went to sleep.
-            var sleptAt = typeof(App).GetField("dt", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var sleptAt = typeof(App).GetField("sleptAt", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             sleptAt.SetValue(Application.Current, DateTime.Now.AddMinutes(-31));
             Launcher.Resume(activity);
             TestPhone.WaitUntil(() => Application.Current.MainPage is IntroPage);

@@ -23,14 +23,14 @@ namespace LanroTec.ViewModels
     {
         private IMediaItem _mediaItem;
         private ImageSource _image;
-        private TimeSpan _lotalLength = TimeSpan.Zero;
+        private TimeSpan _totalLength = TimeSpan.Zero;
         private TimeSpan _expiredLength = TimeSpan.Zero;
         private double _progress;
         private string _videoSource;
         private bool _isVideoMode;
         private bool _loading;
         private bool _playing;
-        private string _title;
+        private string _mediaTitle;
         private string _copyright;
         private string _description;
         private bool _speakerOn;
@@ -45,7 +45,7 @@ namespace LanroTec.ViewModels
         public IMediaItem MediaItem { get => _mediaItem; set => SetProperty(ref _mediaItem, value); }
 
         public ImageSource Image { get => _image; set => SetProperty(ref _image, value); }
-        public TimeSpan TotalLength { get => _lotalLength; set => SetProperty(ref _lotalLength, value); }
+        public TimeSpan TotalLength { get => _totalLength; set => SetProperty(ref _totalLength, value); }
         public TimeSpan ExpiredLength { get => _expiredLength; set => SetProperty(ref _expiredLength, value); }
 
 
@@ -58,7 +58,7 @@ namespace LanroTec.ViewModels
         
         public bool Loading { get => _loading; set => SetProperty(ref _loading, value); }
         public bool Playing { get => _playing; set => SetProperty(ref _playing, value); }
-        public string MediaTitle { get => _title; set => SetProperty(ref _title, value); }
+        public string MediaTitle { get => _mediaTitle; set => SetProperty(ref _mediaTitle, value); }
         public string Copyright { get => _copyright; set => SetProperty(ref _copyright, value); }
         public string Description { get => _description; set => SetProperty(ref _description, value); }
         public bool SpeakerOn { get => _speakerOn; set => SetProperty(ref _speakerOn, value); }

@@ -36,11 +36,11 @@ namespace LanroTec.ViewModels
         public ICommand OpenLinkCommand { get; set; }
         public ICommand ShowOnMapCommand { get; set; }
 
-        private string _title;
+        private string _objectTitle;
         public string ObjectTitle
         {
-            get { return _title; }
-            set => SetProperty(ref _title, value);
+            get { return _objectTitle; }
+            set => SetProperty(ref _objectTitle, value);
         }
 
         private ObjectDetailImageForCarousel _currentCarouselItem;

@@ -198,12 +198,12 @@ namespace LanroTec.ViewModels
         }
 
         /// <summary>
-        /// z is percent per byte, so each report adds loadedBytes * z percent; the clamp absorbs
+        /// Each report adds loadedBytes * percentPerByte percent; the clamp absorbs
         /// overshoot when more bytes arrive than were counted as missing.
         /// </summary>
-        private void UpdateProgress(int loadedBytes, double z, long total)
+        private void UpdateProgress(int loadedBytes, double percentPerByte, long total)
         {
-            Progress += loadedBytes * z;
+            Progress += loadedBytes * percentPerByte;
             if (Progress > 100)
             {
                 Progress = 100;
@@ -237,24 +237,24 @@ namespace LanroTec.ViewModels
                 DialogInfoText = $"Personen, Kunstwerke und Sehenswürdigkeiten werden geladen. Der Downloadvorgang kann jederzeit abgebrochen und ohne Verluste wieder aufgenommen werden.";
                 DialogProgressText = $"laden...";
 
-                var totalMbtotal = await cachingMediaService.GetSizeOfAllNotDownloadedImagesAsync();
+                var notDownloadedBytes = await cachingMediaService.GetSizeOfAllNotDownloadedImagesAsync();
                 // Uses bytes, not MB, to match the byte counts reported by the progress callback.
                 // Example: 200,000,000 bytes gives 5e-7 percent per byte. With nothing left to
                 // download this divides by zero and gives infinity.
-                var ztotal = 100.0 / totalMbtotal;
+                var percentPerByte = 100.0 / notDownloadedBytes;
 
-                var totalMb = totalMbtotal / 1024 / 1024;
+                var totalMb = notDownloadedBytes / 1024 / 1024;
 
                 // Progress<T> posts callbacks to the context captured here, so UI properties are
                 // updated on that context.
-                var p = new Progress<int>(bytes =>
+                var progress = new Progress<int>(bytes =>
                 {
-                    UpdateProgress(bytes, ztotal, totalMb);
+                    UpdateProgress(bytes, percentPerByte, totalMb);
                 });
 
-                var t = CancelDownloadTokenSource.Token;
+                var token = CancelDownloadTokenSource.Token;
 
-                await cachingMediaService.DownloadAllNotCachedImagesAsync(p, t);
+                await cachingMediaService.DownloadAllNotCachedImagesAsync(progress, token);
 
                 DialogInfoText = $"Download abgeschlossen";
                 DialogProgressText = $"erfolgreich";
@@ -332,21 +332,21 @@ namespace LanroTec.ViewModels
                 DialogProgressText = $"laden...";
                 LoadingDialogVisible = true;
 
-                var totalMbtotal = await cachingMediaService.GetSizeOfAllNotDownloadedAudiosAsync();
+                var notDownloadedBytes = await cachingMediaService.GetSizeOfAllNotDownloadedAudiosAsync();
                 // Bytes-based factor as in LoadObjectsAsync; zero outstanding bytes gives
                 // infinity.
-                var ztotal = 100.0 / totalMbtotal;
+                var percentPerByte = 100.0 / notDownloadedBytes;
 
-                var totalMb = totalMbtotal / 1024 / 1024;
+                var totalMb = notDownloadedBytes / 1024 / 1024;
 
-                var p = new Progress<int>(bytes =>
+                var progress = new Progress<int>(bytes =>
                 {
-                    UpdateProgress(bytes, ztotal, totalMb);
+                    UpdateProgress(bytes, percentPerByte, totalMb);
                 });
 
-                var t = CancelDownloadTokenSource.Token;
+                var token = CancelDownloadTokenSource.Token;
 
-                await cachingMediaService.DownloadAllNotCachedAudiosAsync(p, t);
+                await cachingMediaService.DownloadAllNotCachedAudiosAsync(progress, token);
 
                 DialogInfoText = $"Download abgeschlossen";
                 DialogProgressText = $"erfolgreich";
@@ -424,21 +424,21 @@ namespace LanroTec.ViewModels
                 DialogInfoText = $"Videodaten werden geladen. Der Downloadvorgang kann jederzeit abgebrochen und ohne Verluste wieder aufgenommen werden.";
                 DialogProgressText = $"laden...";
 
-                var totalMbtotal = await cachingMediaService.GetSizeOfAllNotDownloadedVideosAsync();
+                var notDownloadedBytes = await cachingMediaService.GetSizeOfAllNotDownloadedVideosAsync();
                 // Percent per byte of outstanding video data; same zero-size behaviour as the
                 // other loads.
-                var ztotal = 100.0 / totalMbtotal;
+                var percentPerByte = 100.0 / notDownloadedBytes;
 
-                var totalMb = totalMbtotal / 1024 / 1024;
+                var totalMb = notDownloadedBytes / 1024 / 1024;
 
-                var p = new Progress<int>(bytes =>
+                var progress = new Progress<int>(bytes =>
                 {
-                    UpdateProgress(bytes, ztotal, totalMb);
+                    UpdateProgress(bytes, percentPerByte, totalMb);
                 });
 
-                var t = CancelDownloadTokenSource.Token;
+                var token = CancelDownloadTokenSource.Token;
 
-                await cachingMediaService.DownloadAllNotCachedVideosAsync(p, t);
+                await cachingMediaService.DownloadAllNotCachedVideosAsync(progress, token);
 
                 DialogInfoText = $"Download abgeschlossen";
                 DialogProgressText = $"erfolgreich";

@@ -46,9 +46,9 @@ namespace LanroTec.Views
             // The start section is cached here, so selecting it again reuses this stack.
             MenuPages.Add(sidemenuId, navPage);
 
-            MessagingCenter.Subscribe<ViewModels.ObjectDetailViewModel, SidemenuId>(this, MessagingKeys.SidemenuNavigationRequest.ToString(), async (sender, SidemenuId) =>
+            MessagingCenter.Subscribe<ViewModels.ObjectDetailViewModel, SidemenuId>(this, MessagingKeys.SidemenuNavigationRequest.ToString(), async (sender, sidemenuId) =>
             {
-                await NavigateFromMenu(SidemenuId);
+                await NavigateFromMenu(sidemenuId);
             });
             // Every error message from ObjectDetailPage shows the same fixed alert.
             MessagingCenter.Subscribe<ViewModels.ObjectDetailViewModel>(this, MessagingKeys.Error.ToString(), async vm =>
@@ -100,12 +100,12 @@ namespace LanroTec.Views
                 // When we reselect the map menu item
                 if (sidemenuId == SidemenuId.Karte)
                 {
-                    var doublecheck = new NavigationPage(new Views.MapPage());
-                    doublecheck.BarBackgroundColor = (Color)Application.Current.Resources["BackgroundPrimaryDark"];
+                    var mapNavigationPage = new NavigationPage(new Views.MapPage());
+                    mapNavigationPage.BarBackgroundColor = (Color)Application.Current.Resources["BackgroundPrimaryDark"];
                     // Remove comes before Add because Add throws on an existing key. The old map
                     // stack is dropped, so a reselected map always starts from a new MapPage.
                     MenuPages.Remove(sidemenuId);
-                    MenuPages.Add(sidemenuId, doublecheck);
+                    MenuPages.Add(sidemenuId, mapNavigationPage);
                 }
                 // A reused section goes back to its first page without animation. For a freshly
                 // built map stack this changes nothing.

@@ -37,11 +37,11 @@ namespace LanroTec.Views
                 SecondaryListView.SelectedItem = null;
             });
             
-            MessagingCenter.Subscribe<MainPage,SidemenuId>(this, MessagingKeys.SidemenuWillNavigate.ToString(), async (sender,SidemenuId) => 
+            MessagingCenter.Subscribe<MainPage,SidemenuId>(this, MessagingKeys.SidemenuWillNavigate.ToString(), async (sender,sidemenuId) => 
             {
-                previousId = SidemenuId;
+                previousId = sidemenuId;
             });
-            MessagingCenter.Subscribe<IntroPage,SidemenuId>(this, MessagingKeys.SidemenuWillNavigate.ToString(), async (sender,SidemenuId) => 
+            MessagingCenter.Subscribe<IntroPage,SidemenuId>(this, MessagingKeys.SidemenuWillNavigate.ToString(), async (sender,sidemenuId) => 
             {
                 // Navigation started from the intro page bypasses the tap handler, so the
                 // highlight is rebuilt here. Only primary items are searched; a secondary id
@@ -49,7 +49,7 @@ namespace LanroTec.Views
                 vm.PrimarySidemenuItems.ForEach(i => i.Selected = false);
                 vm.SecondarySidemenuItems.ForEach(i => i.Selected = false);
 
-                var item = vm.primarySidemenuItems.FirstOrDefault(i => i.Id == SidemenuId);
+                var item = vm.primarySidemenuItems.FirstOrDefault(i => i.Id == sidemenuId);
 
                 if (item != null)
                 {
@@ -61,7 +61,7 @@ namespace LanroTec.Views
         /// Wired to ItemTapped of both lists, so e.Item may be from either collection.
         /// SelectionMode is None, so highlighting comes only from each item's Selected flag.
         /// </summary>
-        private async void ListView_OnItemSelected(Object sender, ItemTappedEventArgs e)
+        private async void ListView_OnItemTapped(Object sender, ItemTappedEventArgs e)
         {
 
             if (e.Item==null)
@@ -74,22 +74,22 @@ namespace LanroTec.Views
             vm.PrimarySidemenuItems.ForEach(i=>i.Selected=false);
             vm.SecondarySidemenuItems.ForEach(i=>i.Selected=false);
 
-            if (e.Item is PrimarySidemenuItem item)
+            if (e.Item is PrimarySidemenuItem primaryItem)
             {
 
-                item.Selected = true;
+                primaryItem.Selected = true;
                 // Drop any selection left in the other list before navigating.
                 SecondaryListView.SelectedItem = null;
-                await vm.NavigateSidemenu(item.Id);
+                await vm.NavigateSidemenu(primaryItem.Id);
                 
             }
-            else if (e.Item is SecondarySidemenuItem item2)
+            else if (e.Item is SecondarySidemenuItem secondaryItem)
             {
                 
-                item2.Selected = true;
+                secondaryItem.Selected = true;
                 PrimaryListView.SelectedItem = null;
                 
-                await vm.NavigateSidemenu(item2.Id);
+                await vm.NavigateSidemenu(secondaryItem.Id);
             }
             
             

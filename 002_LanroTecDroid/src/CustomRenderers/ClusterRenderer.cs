@@ -67,38 +67,38 @@ namespace LanroTec.Droid.CustomRenderers
 			iconGeneratorForMarkerGroup.SetBackground(null);
 		}
 
-		protected override void OnBeforeClusterItemRendered(Java.Lang.Object p0, MarkerOptions p1)
+		protected override void OnBeforeClusterItemRendered(Java.Lang.Object item, MarkerOptions markerOptions)
 		{
 			// use this to make your change to the marker option for the marker
-			// representing the ClusterItem (p0) BEFORE the marker is drawn on the map.
+			// representing the ClusterItem (item) BEFORE the marker is drawn on the map.
 			BitmapDescriptor icon = BitmapDescriptorFactory.FromResource(Resource.Drawable.poi_marker);
-			p1.SetIcon(icon);
-			p1.SetTitle(((RomanticClusterItem)p0).Title);
+			markerOptions.SetIcon(icon);
+			markerOptions.SetTitle(((RomanticClusterItem)item).Title);
 		}
 
-		protected override void OnBeforeClusterRendered(ICluster p0, MarkerOptions p1)
+		protected override void OnBeforeClusterRendered(ICluster cluster, MarkerOptions markerOptions)
 		{
 			//This one is used for groups. here we can make changes to how the groups are 
 			//displayed BEFORE the groups marker is drawn on the map.
-			string numberstring = p0.Size.ToString();
+			string clusterSize = cluster.Size.ToString();
 			// The cluster's item count becomes the group label, for example "12" for a group of
 			// twelve points.
-			Android.Graphics.Bitmap icon = iconGeneratorForMarkerGroup.MakeIcon(numberstring);
-			p1.SetIcon(BitmapDescriptorFactory.FromBitmap(icon));
+			Android.Graphics.Bitmap icon = iconGeneratorForMarkerGroup.MakeIcon(clusterSize);
+			markerOptions.SetIcon(BitmapDescriptorFactory.FromBitmap(icon));
 		}
 
 		//This method allows us to insert the contents of the clusterItem into the Dictionary for retrieval when the InfoWindow shows.
-		//Since the Info-Window is rendered LATER than the item itself (p0) we can't access this value otherwise.
-		protected override void OnClusterItemRendered(Java.Lang.Object p0, Marker p1)
+		//Since the Info-Window is rendered LATER than the item itself (item) we can't access this value otherwise.
+		protected override void OnClusterItemRendered(Java.Lang.Object item, Marker marker)
 		{
-			base.OnClusterItemRendered(p0, p1);
+			base.OnClusterItemRendered(item, marker);
 
-			CustomPin pin = mapRenderer.GetPinForClusterItem(p0 as RomanticClusterItem) as CustomPin;
+			CustomPin pin = mapRenderer.GetPinForClusterItem(item as RomanticClusterItem) as CustomPin;
 
 			// Key is latitude and longitude joined by ';', and the info window builds the same key
 			// to find the pin, so both formats must stay identical. TryAdd keeps the first pin
 			// when a marker re-renders at the same position.
-			pinDict.TryAdd(p1.Position.Latitude.ToString() + ';' + p1.Position.Longitude.ToString(), pin);
+			pinDict.TryAdd(marker.Position.Latitude.ToString() + ';' + marker.Position.Longitude.ToString(), pin);
 
 		}
 	}

@@ -60,11 +60,11 @@ namespace LanroTec.Droid.CustomRenderers
 	
 			ImageView imageview = view.FindViewById<ImageView>(Resource.Id.markerIconView);
 
-			TextView title_textui = view.FindViewById<TextView>(Resource.Id.markerLabelTitle);
-			TextView label_textui = view.FindViewById<TextView>(Resource.Id.markerLabelContent);
+			TextView titleTextView = view.FindViewById<TextView>(Resource.Id.markerLabelTitle);
+			TextView contentTextView = view.FindViewById<TextView>(Resource.Id.markerLabelContent);
 
-			title_textui.Text = marker.Title;
-			label_textui.Text = marker.Snippet;
+			titleTextView.Text = marker.Title;
+			contentTextView.Text = marker.Snippet;
 
 			if (pin != null)
 			{

@@ -26,15 +26,15 @@ namespace LanroTec.Droid.Services
 				intent.SetFlags(ActivityFlags.NewTask);
 
 				context.StartActivity(intent);
-			} catch (PackageManager.NameNotFoundException pmnfe)
+			} catch (PackageManager.NameNotFoundException ex)
 			{
-				Console.WriteLine(pmnfe.Message);
+				Console.WriteLine(ex.Message);
 			} catch (ActivityNotFoundException)
 			{
 				// Reached when no app handles the market: scheme, so the store page opens in a
 				// browser instead.
-				string url2 = "https://play.google.com/store/apps/details?id=" + context?.PackageName;
-				Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url2));
+				string browserUrl = "https://play.google.com/store/apps/details?id=" + context?.PackageName;
+				Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(browserUrl));
 				intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.ResetTaskIfNeeded);
 				context.StartActivity(intent);
 			}

@@ -61,11 +61,11 @@ namespace LanroTec.Views
                 IAppRating appRatingService = DependencyService.Get<IAppRating>();
                 // iOS rates directly without asking; Android first confirms via dialog. Other
                 // platforms get no prompt.
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
                 {
                     appRatingService.RateApp();
                 }
-                else if(Device.RuntimePlatform == "Android")
+                else if(Device.RuntimePlatform == Device.Android)
                 {
                     if(await DisplayAlert("Wie gefällt Ihnen die App PelteMex?", "Möchten Sie die App jetzt bewerten?", "Ja", "Nein"))
                     {

@@ -126,11 +126,11 @@ namespace LanroTec.Views
             if (newPageNav != null)
             {
                 Detail = newPageNav;
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     // On Android only, the side menu closes 100 ms after Detail is swapped. Other
                     // platforms close it at once.
-                    await System.Threading.Tasks.Task.Delay(100);
+                    await Task.Delay(100);
                 }
                 IsPresented = false;
             }

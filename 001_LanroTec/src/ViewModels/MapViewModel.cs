@@ -239,8 +239,7 @@ namespace LanroTec.ViewModels
                     Type = PinType.Place
                 };
 
-                pin.InfoWindowClicked += async (object s,PinClickedEventArgs e) => 
-                    await this.MarkerInfoClicked(((CustomPin)s).ObjectId, ((CustomPin)s).Label);
+                pin.InfoWindowClicked += async (s, e) => await MarkerInfoClicked(pin.ObjectId, pin.Label);
 
                 return pin;
             }

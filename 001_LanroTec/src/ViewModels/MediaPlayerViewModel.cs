@@ -130,8 +130,7 @@ namespace LanroTec.ViewModels
                     Image = cachingMediaService.GetImageSource(impulsMedia.Picture.AbsPath);
                 }
                 string audioFile = await cachingMediaService.GetAudioFile(referenceId);
-                var track = await MediaPlayer.Play(audioFile);
-                MediaItem = track;
+                MediaItem = await MediaPlayer.Play(audioFile);
 
             }
             else
@@ -142,8 +141,7 @@ namespace LanroTec.ViewModels
                 Copyright = impulsMedia.Copyright;
                 Description = "";
                 string videoFile = await cachingMediaService.GetVideoFile(referenceId);
-                var track = await MediaPlayer.Play(videoFile);
-                MediaItem = track;
+                MediaItem = await MediaPlayer.Play(videoFile);
             }
         }
 

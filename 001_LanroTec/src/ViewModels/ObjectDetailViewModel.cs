@@ -183,8 +183,7 @@ namespace LanroTec.ViewModels
 
         private async Task ShowImage(ImageSource source)
         {
-            var pageToPush = new ImageFullScreenPage(source);
-            await Navigation.PushModalAsync(pageToPush);
+            await Navigation.PushModalAsync(new ImageFullScreenPage(source));
         }
 
         /// <summary>
@@ -202,9 +201,7 @@ namespace LanroTec.ViewModels
         {
             // Object references keep their id as a string; Int32.Parse throws on a value that is
             // not numeric.
-            int objectId = Int32.Parse(obj.Id);
-            string title = obj.Title;
-            ObjectDetailViewModel detailVM = new ObjectDetailViewModel(objectId, title);
+            ObjectDetailViewModel detailVM = new ObjectDetailViewModel(Int32.Parse(obj.Id), obj.Title);
             await Navigation.PushAsync(new ObjectDetailPage(detailVM));
         }
 
@@ -271,15 +268,13 @@ namespace LanroTec.ViewModels
             // then give an empty list.
             impulsObject.Images.ForEach((ImpulsMediaPicture i) =>
             {
-                var carouselItem = ToCarouselItem(i);
-                objectDetailItem.CarouselItems.Add(carouselItem);
+                objectDetailItem.CarouselItems.Add(ToCarouselItem(i));
             });
 
             objectDetailItem.References = new List<ObjectDetailReference>();
             impulsObject.References?.ForEach((ImpulsReference r) =>
             {
-                var referenceItem = ToReferenceItem(r);
-                objectDetailItem.References.Add(referenceItem);
+                objectDetailItem.References.Add(ToReferenceItem(r));
             });
 
             // List.Sort is not stable, so references with equal ReferenceOrder may appear in any

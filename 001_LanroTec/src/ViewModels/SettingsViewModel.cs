@@ -48,7 +48,7 @@ namespace LanroTec.ViewModels
             set
             {
                 SetProperty(ref _isCommandRunning, value);
-                (LoadObjectsCommand as AsyncCommand).RaiseCanExecuteChanged();
+                LoadObjectsCommand.RaiseCanExecuteChanged();
                 LoadAudioCommand.RaiseCanExecuteChanged();
                 LoadVideoCommand.RaiseCanExecuteChanged();
                 DeleteObjectsCommand.RaiseCanExecuteChanged();
@@ -252,9 +252,7 @@ namespace LanroTec.ViewModels
                     UpdateProgress(bytes, percentPerByte, totalMb);
                 });
 
-                var token = CancelDownloadTokenSource.Token;
-
-                await cachingMediaService.DownloadAllNotCachedImagesAsync(progress, token);
+                await cachingMediaService.DownloadAllNotCachedImagesAsync(progress, CancelDownloadTokenSource.Token);
 
                 DialogInfoText = $"Download abgeschlossen";
                 DialogProgressText = $"erfolgreich";
@@ -344,9 +342,7 @@ namespace LanroTec.ViewModels
                     UpdateProgress(bytes, percentPerByte, totalMb);
                 });
 
-                var token = CancelDownloadTokenSource.Token;
-
-                await cachingMediaService.DownloadAllNotCachedAudiosAsync(progress, token);
+                await cachingMediaService.DownloadAllNotCachedAudiosAsync(progress, CancelDownloadTokenSource.Token);
 
                 DialogInfoText = $"Download abgeschlossen";
                 DialogProgressText = $"erfolgreich";
@@ -436,9 +432,7 @@ namespace LanroTec.ViewModels
                     UpdateProgress(bytes, percentPerByte, totalMb);
                 });
 
-                var token = CancelDownloadTokenSource.Token;
-
-                await cachingMediaService.DownloadAllNotCachedVideosAsync(progress, token);
+                await cachingMediaService.DownloadAllNotCachedVideosAsync(progress, CancelDownloadTokenSource.Token);
 
                 DialogInfoText = $"Download abgeschlossen";
                 DialogProgressText = $"erfolgreich";

@@ -151,19 +151,17 @@ namespace LanroTec.ViewModels
             {
                 // One query per tour, then one more per station below, so the number of database
                 // round trips grows with the total number of stations.
-                var stations = await database.GetQueryable<ImpulsTourStation>()
-                                             .Where(s => s.FK_Tour == tour.Id)
-                                             .ToListAsync();
-                tour.Stations = stations;
+                tour.Stations = await database.GetQueryable<ImpulsTourStation>()
+                                              .Where(s => s.FK_Tour == tour.Id)
+                                              .ToListAsync();
 
                 foreach (var station in tour.Stations)
                 {
-                    var impulsObject = await database.GetQueryable<ImpulsObject>()
-                                                     .Where(obj => obj.Id == station.FK_Objekt)
-                                                     .FirstOrDefaultAsync();
                     // FirstOrDefaultAsync yields null when no object matches the station's
                     // FK_Objekt.
-                    station.ImpulsObject = impulsObject;
+                    station.ImpulsObject = await database.GetQueryable<ImpulsObject>()
+                                                         .Where(obj => obj.Id == station.FK_Objekt)
+                                                         .FirstOrDefaultAsync();
                 }
 
                 // Painting stations and stations whose object was not found are removed after

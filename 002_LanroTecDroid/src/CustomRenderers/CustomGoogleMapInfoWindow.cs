@@ -54,9 +54,8 @@ namespace LanroTec.Droid.CustomRenderers
 				return null;
 			}
 
-			CustomPin pin = null;
 			// pin stays null when no rendered cluster item was stored at this position.
-			pinDict.TryGetValue(marker.Position.Latitude.ToString() + ';' + marker.Position.Longitude.ToString(), out pin);
+			pinDict.TryGetValue(marker.Position.Latitude.ToString() + ';' + marker.Position.Longitude.ToString(), out CustomPin pin);
 	
 			ImageView imageview = view.FindViewById<ImageView>(Resource.Id.markerIconView);
 

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace LanroTec.ViewItems
 {
     /// <summary>
-    /// Represents a <see cref="ImpulsObject"/> in the <see cref="ObjectDetailsPage"/>
+    /// Represents a <see cref="ImpulsObject"/> in the <see cref="ObjectDetailPage"/>
     /// </summary>
     public class ObjectDetailItem
     {
@@ -47,16 +47,16 @@ namespace LanroTec.ViewItems
         public List<ObjectDetailReference>            References    { get; set; }
     }
     /// <summary>
-    /// Represents an <see cref="ImpulsMedia"/> that is displayed in the media carousel on the <see cref="ObjectDetailsPage"/>
+    /// Represents an <see cref="ImpulsMediaPicture"/> that is displayed in the media carousel on the <see cref="ObjectDetailPage"/>
     /// </summary>
     public class ObjectDetailImageForCarousel
     {
         /// <summary>
-        /// The <see cref="ImpulsMedia"/>'s title
+        /// The <see cref="ImpulsMediaPicture"/>'s title
         /// </summary>
         public string       Title       { get; set; }
         /// <summary>
-        /// The <see cref="ImpulsMedia"/>'s copyright information
+        /// The <see cref="ImpulsMediaPicture"/>'s copyright information
         /// </summary>
         public string       Copyright   { get; set; }
         /// <summary>

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace LanroTec.ViewItems
 {
     /// <summary>
-    /// Represents an <see cref="ImpulsObject"/> which can be shown in the <see cref="AtoZPage"/> or a <see cref="MapsPage"/>.
+    /// Represents an <see cref="ImpulsObject"/> which can be shown in the <see cref="AtoZPage"/> or a <see cref="MapPage"/>.
     /// </summary>
     public class ObjectListItem
     {

@@ -146,7 +146,7 @@ namespace LanroTec.ViewModels
         }
 
         /// <summary>
-        /// SpeakerOn is true exactly when the current output is not AudioSetting.Speaker, so the
+        /// SpeakerOn is true exactly when the current output is not SpeakerSettings.Speaker, so the
         /// flag is the inverse of the speaker setting.
         /// </summary>
         private void EvaluateSpeakerOn()

@@ -15,7 +15,7 @@ using Xamarin.Forms;
 namespace LanroTec.ViewModels
 {
     /// <summary>
-    /// ViewModel for <see cref="TourOverviewPage"/>
+    /// ViewModel for <see cref="TourPage"/>
     /// </summary>
     public class TourViewModel 
         : BaseViewModel
@@ -37,7 +37,7 @@ namespace LanroTec.ViewModels
         private List<TourListItem> allItems;
 
         /// <summary>
-        /// Collection of list items the <see cref="TourOverviewPage"/> displays.
+        /// Collection of list items the <see cref="TourPage"/> displays.
         /// </summary>
         public ObservableCollection<TourListItem> ListItemSource
         {
@@ -45,7 +45,7 @@ namespace LanroTec.ViewModels
             set { SetProperty(ref _listItemSource, value); }
         }
         /// <summary>
-        /// Property to bind the checkbox chcked-state of the "Themen Touren" checkbox to this <see cref="TourViewModel"/>.
+        /// Property to bind the checkbox checked state of the "Themen Touren" checkbox to this <see cref="TourViewModel"/>.
         /// </summary>
         public bool ShowThemenTouren
         {
@@ -53,7 +53,7 @@ namespace LanroTec.ViewModels
             set => SetProperty(ref _showThemenTouren, value);
         }
         /// <summary>
-        /// Property to bind the checkbox chcked-state of the "Spaziergang Touren" checkbox to this <see cref="TourViewModel"/>.
+        /// Property to bind the checkbox checked state of the "Spaziergang Touren" checkbox to this <see cref="TourViewModel"/>.
         /// </summary>
         public bool ShowSpaziergangTouren
         {
@@ -69,15 +69,15 @@ namespace LanroTec.ViewModels
             set { SetProperty(ref _filterText, value); }
         }
         /// <summary>
-        /// Command called when the the user selects an item in the list.
+        /// Command called when the user selects an item in the list.
         /// </summary>
         public IAsyncCommand<TourListItem> ItemSelectedCommand { get; set; }
         /// <summary>
-        /// Command called when the the user toggles the visibility of "Spaziergang Touren" in the list.
+        /// Command called when the user toggles the visibility of "Spaziergang Touren" in the list.
         /// </summary>
         public ICommand ToggleSpaziergangTourCommand { get; set; }
         /// <summary>
-        /// Command called when the the user toggles the visibility of "Themen Touren" in the list.
+        /// Command called when the user toggles the visibility of "Themen Touren" in the list.
         /// </summary>
         public ICommand ToggleThemenTourCommand { get; set; }
 

@@ -41,8 +41,8 @@ namespace LanroTec.Views
                 };
                 Grid.SetRow(typeImage, 0);
                 Grid.SetColumn(typeImage, 0);
-                // If the converter key is not found, FindResource returns null, the cast still
-                // succeeds and the raw Type value is bound.
+                // FindResource throws when neither the page nor the application holds the
+                // converter key.
                 typeImage.SetBinding(Image.SourceProperty,
                     new Binding("Type", converter: (IValueConverter)FindResource("MediaTypeToImageSource")));
                 grid.Children.Add(typeImage);

@@ -50,7 +50,7 @@ namespace LanroTec.Tests
             var slider = Ui.Find<Slider>(page);
             ((ISliderController)slider).SendDragStarted();
             slider.Value = 0.5;
-            Assert.Equal(TimeSpan.FromSeconds(1.5), vm.ExpiredLength);
+            Assert.Equal(TimeSpan.FromSeconds(1.5), vm.ElapsedLength);
             ((ISliderController)slider).SendDragCompleted();
             TestPhone.WaitUntil(() => CrossMediaManager.Current.Position == TimeSpan.FromSeconds(1.5));
 
@@ -77,7 +77,7 @@ namespace LanroTec.Tests
             TapImage(page, nameof(MediaPlayerViewModel.PlayPauseCommand));
             TestPhone.WaitUntil(() => !vm.Playing);
             System.Threading.Thread.Sleep(200);
-            Assert.Equal(vm.ExpiredLength.TotalMilliseconds / vm.TotalLength.TotalMilliseconds, vm.Progress, 6);
+            Assert.Equal(vm.ElapsedLength.TotalMilliseconds / vm.TotalLength.TotalMilliseconds, vm.Progress, 6);
 
             TapImage(page, nameof(MediaPlayerViewModel.PlayPauseCommand));
             TestPhone.WaitUntil(() => vm.Playing);
@@ -85,7 +85,7 @@ namespace LanroTec.Tests
             vm.Progress = 0.9;
             System.Threading.Thread.Sleep(300);
             Assert.Equal(0.9, vm.Progress);
-            Assert.Equal(TimeSpan.FromSeconds(2.7), vm.ExpiredLength);
+            Assert.Equal(TimeSpan.FromSeconds(2.7), vm.ElapsedLength);
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace LanroTec.ViewModels
         private IMediaItem _mediaItem;
         private ImageSource _image;
         private TimeSpan _totalLength = TimeSpan.Zero;
-        private TimeSpan _expiredLength = TimeSpan.Zero;
+        private TimeSpan _elapsedLength = TimeSpan.Zero;
         private double _progress;
         private string _videoSource;
         private bool _isVideoMode;
@@ -46,7 +46,7 @@ namespace LanroTec.ViewModels
 
         public ImageSource Image { get => _image; set => SetProperty(ref _image, value); }
         public TimeSpan TotalLength { get => _totalLength; set => SetProperty(ref _totalLength, value); }
-        public TimeSpan ExpiredLength { get => _expiredLength; set => SetProperty(ref _expiredLength, value); }
+        public TimeSpan ElapsedLength { get => _elapsedLength; set => SetProperty(ref _elapsedLength, value); }
 
 
         public double Progress {
@@ -191,7 +191,7 @@ namespace LanroTec.ViewModels
                 // While dragging, the shown time follows the slider and not the player position.
                 if (isDragging)
                 {
-                    ExpiredLength = TimeSpan.FromMilliseconds(Progress * TotalLength.TotalMilliseconds);
+                    ElapsedLength = TimeSpan.FromMilliseconds(Progress * TotalLength.TotalMilliseconds);
                 }
             }
         }
@@ -214,11 +214,11 @@ namespace LanroTec.ViewModels
 
             if (isDragging)
             {
-                ExpiredLength = TimeSpan.FromMilliseconds(Progress * TotalLength.TotalMilliseconds);
+                ElapsedLength = TimeSpan.FromMilliseconds(Progress * TotalLength.TotalMilliseconds);
             }
             else
             {
-                ExpiredLength = e.Position;
+                ElapsedLength = e.Position;
                 UpdateProgress();
             }
         }
@@ -264,9 +264,9 @@ namespace LanroTec.ViewModels
         /// </summary>
         private void UpdateProgress()
         {
-            if (TotalLength > TimeSpan.Zero && ExpiredLength > TimeSpan.Zero)
+            if (TotalLength > TimeSpan.Zero && ElapsedLength > TimeSpan.Zero)
             {
-                Progress = ExpiredLength.TotalMilliseconds / TotalLength.TotalMilliseconds;
+                Progress = ElapsedLength.TotalMilliseconds / TotalLength.TotalMilliseconds;
             }
         }
 

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace LanroTec.Views
 {
     [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/ObjectDetailPage.xaml")]
-    public partial class ObjectDetailPage : global::Xamarin.Forms.ContentPage
+    public partial class ObjectDetailPage : ContentPage
     {
         private DataTemplate CreateCarouselItemTemplate()
         {

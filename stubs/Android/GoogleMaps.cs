@@ -195,16 +195,21 @@ namespace Android.Gms.Maps.Utils.Clustering
         public void ClearItems() { lock (items) items.Clear(); }
         public void SetOnClusterClickListener(IOnClusterClickListener listener) => clusterClickListener = listener;
 
+        /// <summary>
+        /// Reads the items and the camera and renders under one lock, so the last call shows the
+        /// current items at the current zoom.
+        /// </summary>
         public void Cluster()
         {
-            List<IClusterItem> current;
-            lock (items) current = items.ToList();
-            double cellDegrees = 360.0 * 100.0 / 256.0 / Math.Pow(2, map.CameraPosition.Zoom);
-            var clusters = current
-                .GroupBy(i => (Math.Floor(i.Position.Latitude / cellDegrees), Math.Floor(i.Position.Longitude / cellDegrees)))
-                .Select(g => (ICluster)new StaticCluster(g.ToList()))
-                .ToList();
-            Renderer?.Render(clusters);
+            lock (items)
+            {
+                double cellDegrees = 360.0 * 100.0 / 256.0 / Math.Pow(2, map.CameraPosition.Zoom);
+                var clusters = items
+                    .GroupBy(i => (Math.Floor(i.Position.Latitude / cellDegrees), Math.Floor(i.Position.Longitude / cellDegrees)))
+                    .Select(g => (ICluster)new StaticCluster(g.ToList()))
+                    .ToList();
+                Renderer?.Render(clusters);
+            }
         }
 
         public void OnCameraIdle() => Cluster();

@@ -183,10 +183,10 @@ namespace LanroTec.ViewModels
         /// </summary>
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals("Duration"))
+            if (e.PropertyName.Equals(nameof(IMediaManager.Duration)))
             {
                 TotalLength = MediaPlayer.Duration;
-            } else if (e.PropertyName.Equals("Progress"))
+            } else if (e.PropertyName.Equals(nameof(Progress)))
             {
                 // While dragging, the shown time follows the slider and not the player position.
                 if (isDragging)

@@ -30,13 +30,13 @@ namespace LanroTec.Views
             vm.ItemSelectedCommand.Execute(item);
 
             // Manually deselect item
-            ListView lv = sender as ListView;
-            if (lv != null)
+            ListView list = sender as ListView;
+            if (list != null)
             {
                 // Clearing the selection lets the same stop be chosen again, since ItemSelected
                 // only fires on a change; this re-raises the event with null, which the null check
                 // above ignores.
-                lv.SelectedItem = null;
+                list.SelectedItem = null;
             }
         }
     }

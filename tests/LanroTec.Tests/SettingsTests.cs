@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using LanroTec.ViewModels;
 using LanroTec.Views;
 using Xamarin.Forms;
@@ -23,10 +24,41 @@ namespace LanroTec.Tests
             }
         }
 
+        /// <summary>
+        /// The device's main thread: what the tapped command posts to it (its continuations, the
+        /// download progress) runs one at a time, as on Android's UI thread.
+        /// </summary>
+        sealed class MainThread : SynchronizationContext
+        {
+            readonly object gate = new object();
+
+            public override void Post(SendOrPostCallback callback, object state) => ThreadPool.QueueUserWorkItem(_ => Send(callback, state));
+
+            public override void Send(SendOrPostCallback callback, object state)
+            {
+                lock (gate)
+                {
+                    var previous = Current;
+                    SetSynchronizationContext(this);
+                    try { callback(state); }
+                    finally { SetSynchronizationContext(previous); }
+                }
+            }
+        }
+
         static void TapAndWait(SettingsPage page, string button)
         {
             var vm = (SettingsViewModel)page.BindingContext;
-            Ui.Tap(Ui.Find<Button>(page, b => b.StyleId == button));
+            var testThread = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new MainThread());
+            try
+            {
+                Ui.Tap(Ui.Find<Button>(page, b => b.StyleId == button));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(testThread);
+            }
             TestPhone.WaitUntil(() => vm.LoadingDialogVisible);
             // While one runs, no other load or delete can start.
             Assert.All(TestPhone.Descendants(page).OfType<Button>().Where(b => b.StyleId != "CancelButton"), b => Assert.False(b.IsEnabled, b.StyleId));

@@ -49,11 +49,14 @@ namespace LanroTec.Tests
         static void TapAndWait(SettingsPage page, string button)
         {
             var vm = (SettingsViewModel)page.BindingContext;
+            var target = Ui.Find<Button>(page, b => b.StyleId == button);
+            // The buttons are enabled again just after the previous run clears its flag.
+            TestPhone.WaitUntil(() => target.IsEnabled);
             var testThread = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new MainThread());
             try
             {
-                Ui.Tap(Ui.Find<Button>(page, b => b.StyleId == button));
+                Ui.Tap(target);
             }
             finally
             {

@@ -198,9 +198,11 @@ namespace Xamarin.Forms.Platform.Android
             if (oldElement != null)
                 oldElement.PropertyChanged -= OnElementPropertyChanged;
             Element = (TView)element;
-            OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+            // Subscribed first: a change made from another thread while OnElementChanged sets up
+            // the native view still reaches the renderer.
             if (Element != null)
                 Element.PropertyChanged += OnElementPropertyChanged;
+            OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e) { }
